@@ -944,7 +944,7 @@ VALUES
         protected void ConvertFieldType(FieldInfo fieldInfo, NullableDataReader dr)
         {
             int fieldType = dr.GetInt32("FieldType");
-            FieldType type;
+            DradeZo.Enumerations.FieldType type;
             // The order of the settings must match what CopyToSettings expects for each FieldType;
             // the values are placed by position.
             Collection<string> field = new Collection<string>();
@@ -954,7 +954,7 @@ VALUES
                 case 1://文本
 
 
-                    type = FieldType.TextType;
+                    type = DradeZo.Enumerations.FieldType.TextType;
                     field.Add("255"); //最大字符数
                     field.Add("50"); //宽度
                     field.Add("False");//使用HTML
@@ -967,7 +967,7 @@ VALUES
                     break;
                 case 2://多行文本
 
-                    type = FieldType.MultipleTextType;
+                    type = DradeZo.Enumerations.FieldType.MultipleTextType;
                     field.Add("500"); //最大字符数
                     field.Add("300"); //宽度
                     field.Add("False");//使用HTML
@@ -979,7 +979,7 @@ VALUES
 
 
                     //选项需要拆分
-                    type = FieldType.ListBoxType;
+                    type = DradeZo.Enumerations.FieldType.ListBoxType;
                     string strOptions = dr.GetString("Options");
                     if (!string.IsNullOrEmpty(strOptions))
                     {
@@ -997,7 +997,7 @@ VALUES
                 case 4://图片
 
 
-                    type = FieldType.PictureType;
+                    type = DradeZo.Enumerations.FieldType.PictureType;
 
 
                     field.Add("30");//显示宽度
@@ -1010,7 +1010,7 @@ VALUES
                 case 5://附件
 
 
-                    type = FieldType.FileType;
+                    type = DradeZo.Enumerations.FieldType.FileType;
 
                     field.Add("1024");//最大字符数
                     field.Add("rar|zip");//支持扩展名
@@ -1023,7 +1023,7 @@ VALUES
 
                     // Link fields are converted as plain text fields with the same settings as
                     // type 1.
-                    type = FieldType.TextType; // 之前的程序中，这种类型的字段和普通的文本类型的字段处理是相同的
+                    type = DradeZo.Enumerations.FieldType.TextType; // 之前的程序中，这种类型的字段和普通的文本类型的字段处理是相同的
                     field.Add("255"); //最大字符数
                     field.Add("50"); //宽度
                     field.Add("False"); //是否使用HTML
@@ -1036,7 +1036,7 @@ VALUES
                     break;
                 default:
                     // 如果出现无法识别的字段类型，就使用默认的文本类型字段定义
-                    type = FieldType.TextType;
+                    type = DradeZo.Enumerations.FieldType.TextType;
                     field.Add("255"); //最大字符数
                     field.Add("50"); //宽度
                     field.Add("False");//使用HTML

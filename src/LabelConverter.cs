@@ -4,7 +4,6 @@ using System.Xml;
 using System.Text;
 using System.Data;
 using System.Data.Common;
-using UpgradeDatabase.UpgradeConfig;
 using System.Text.RegularExpressions;
 
 namespace UpgradeDatabase

@@ -1,9 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Data.SqlClient;
-using DradeZo.Upgrade;
 using DradeZo.Common;
-using DradeZo.Data;
 using UpgradeDatabase;
 
 namespace UpgradeDatabase

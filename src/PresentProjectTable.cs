@@ -3,9 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Text;
-using DradeZo.Upgrade;
 using DradeZo.Common;
-using DradeZo.Data;
 
 
 namespace UpgradeDatabase

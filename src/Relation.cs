@@ -531,7 +531,7 @@ namespace UpgradeDatabase
         /// Only valid for relations built with the Complex constructor; for any other relation
         /// m_ConvertField is null and the call throws.
         /// </summary>
-        public string ConvertField(TableUpgrade.NullableDataReader rdrSource)
+        public string ConvertField(NullableDataReader rdrSource)
         {
             return m_ConvertField(rdrSource);
         }

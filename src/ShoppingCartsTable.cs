@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using DradeZo.Upgrade;
 using DradeZo.Common;
-using DradeZo.Data;
 
 namespace UpgradeDatabase
 {

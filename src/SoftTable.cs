@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data.Common;
 using DradeZo.Common;
-using DradeZo.CommonDAL;
 using DradeZo.Enumerations;
 using DradeZo.Model.CommonModel;
 
@@ -234,7 +233,7 @@ namespace UpgradeDatabase
                 {
                     // DateTime custom fields are written through GetInsertDateTime, and every
                     // other type as a string.
-                    if (fieldInfo.FieldType == FieldType.DateTimeType)
+                    if (fieldInfo.FieldType == DradeZo.Enumerations.FieldType.DateTimeType)
                     {
                         builder.Append("," + rdrSource.GetInsertDateTime(fieldInfo.Id));
                     }
@@ -444,29 +443,29 @@ namespace UpgradeDatabase
             // Old codes 1 to 6 map to Text, MultipleText, ListBox, Picture, File and DateTime. Any
             // other code is treated as text.
             int fT = dr.GetInt32("FieldType");
-            FieldType fieldType;
+            DradeZo.Enumerations.FieldType fieldType;
             switch (fT)
             {
                 case 1:
-                    fieldType = FieldType.TextType;
+                    fieldType = DradeZo.Enumerations.FieldType.TextType;
                     break;
                 case 2:
-                    fieldType = FieldType.MultipleTextType;
+                    fieldType = DradeZo.Enumerations.FieldType.MultipleTextType;
                     break;
                 case 3:
-                    fieldType = FieldType.ListBoxType;
+                    fieldType = DradeZo.Enumerations.FieldType.ListBoxType;
                     break;
                 case 4:
-                    fieldType = FieldType.PictureType;
+                    fieldType = DradeZo.Enumerations.FieldType.PictureType;
                     break;
                 case 5:
-                    fieldType = FieldType.FileType;
+                    fieldType = DradeZo.Enumerations.FieldType.FileType;
                     break;
                 case 6:
-                    fieldType = FieldType.DateTimeType;
+                    fieldType = DradeZo.Enumerations.FieldType.DateTimeType;
                     break;
                 default:
-                    fieldType = FieldType.TextType;
+                    fieldType = DradeZo.Enumerations.FieldType.TextType;
                     break;
             }
             fieldInfo.FieldType = fieldType;

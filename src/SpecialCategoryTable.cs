@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Data.Common;
 using DradeZo.Common;
-using DradeZo.CommonDAL;
 
 namespace UpgradeDatabase
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using DradeZo.Common;
-using DradeZo.CommonDAL;
 using DradeZo.Enumerations;
 
 namespace UpgradeDatabase

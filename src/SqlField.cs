@@ -122,7 +122,7 @@ namespace UpgradeDatabase
         }
 
         // 得到插入的字段值
-        private static string GetInsertValue(string fieldValue, FieldType fieldType)
+        protected virtual string GetInsertValue(string fieldValue, FieldType fieldType)
         {
             string value = string.Empty;
 
