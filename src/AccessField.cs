@@ -18,7 +18,7 @@ namespace UpgradeDatabase
                     return fieldValue == "null" ? "null" : "#" + fieldValue + "#";
                 case FieldType.String:
                 case FieldType.UnHtmlDecodeString:
-                    return "'" + fieldValue.Replace("'", "''") + "'";
+                    return "'" + (fieldValue ?? string.Empty).Replace("'", "''") + "'";
             }
             return base.GetInsertValue(fieldValue, fieldType);
         }

@@ -144,8 +144,9 @@ namespace UpgradeDatabase
                 case FieldType.DateTime:
                 case FieldType.String:
                 case FieldType.UnHtmlDecodeString:
-                    // N marks a Unicode literal and each quote is doubled: it's becomes N'it''s'.
-                    value = "N'" + fieldValue.Replace("'", "''") + "'";
+                    // N marks a Unicode literal and each quote is doubled: it's becomes N'it''s'. A
+                    // null string (DBNull in the old row) becomes N''.
+                    value = "N'" + (fieldValue ?? string.Empty).Replace("'", "''") + "'";
                     break;
                 case FieldType.NullableDateTime:
                     // Only NullableDateTime turns the text "null" into SQL NULL. A string field

@@ -40,6 +40,7 @@ namespace UpgradeDatabase.Tests
             Assert.Equal("N'x7'", sql.GetSqlFromFieldValue(rdr, new Relation("Text", FieldType.String, delegate (NullableDataReader r) { return "x" + r.GetInt32("Hits"); })));
             Assert.Equal("null", sql.GetSqlFromFieldValue(rdr, new Relation("EndTime", "Gone", FieldType.NullableDateTime)));
             Assert.Equal("null", sql.GetSqlFromFieldValue(rdr, new Relation("EndTime", (DateTime?)null)));
+            Assert.Equal("N''", sql.GetSqlFromFieldValue(rdr, new Relation("Gone", FieldType.String)));
         }
 
         [Fact]

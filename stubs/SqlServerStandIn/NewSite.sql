@@ -1,0 +1,76 @@
+-- The new site database that the stand-in serves as catalog NewSite: the tables and columns that
+-- the upgrade writes and reads, with the rows that a fresh new site holds.
+
+-- UserAdmin
+CREATE TABLE PE_Admin (AdminID int PRIMARY KEY, AdminName nvarchar(50), AdminPassword nvarchar(50), UserName nvarchar(50), EnableMultiLogin bit, RndPassword nvarchar(50),
+ LoginTimes int, LastLoginIP nvarchar(50), LastLoginTime datetime, LastLogoutTime datetime, LastModifyPasswordTime datetime, IsLock bit, EnableModifyPassword bit)
+CREATE TABLE PE_AdminProfile (AdminName nvarchar(50), Settings ntext)
+CREATE TABLE PE_Admin_Roles (AdminID int, RoleID int)
+CREATE TABLE PE_UserGroups (GroupID int PRIMARY KEY, GroupName nvarchar(50), Description nvarchar(255), Settings ntext, GroupType int, GroupSetting ntext)
+CREATE TABLE PE_Users (UserID int PRIMARY KEY, GroupID int, UserName nvarchar(50), UserPassword nvarchar(50), Email nvarchar(100), Question nvarchar(50), Answer nvarchar(50),
+ RegTime datetime, LoginTimes int, LastLoginTime datetime, LastLoginIP nvarchar(50), Balance money, UserPoint int, UserExp int, IsLocked bit)
+CREATE TABLE PE_UserGroupPurview (GroupID int PRIMARY KEY, arrClass_Browse ntext, arrClass_View ntext, arrClass_Input ntext)
+CREATE TABLE PE_UserPurview (UserID int PRIMARY KEY, arrClass_Browse ntext, arrClass_View ntext, arrClass_Input ntext)
+CREATE TABLE PE_Friend (ID int IDENTITY(1,1) PRIMARY KEY, UserName nvarchar(50), FriendName nvarchar(50), AddTime datetime, GroupID tinyint)
+CREATE TABLE PE_Message (MessageID int IDENTITY(1,1) PRIMARY KEY, Sender nvarchar(50), Incept nvarchar(50), Title nvarchar(100), Content ntext, IsRead int, SendTime datetime,
+ IsDelInbox int, IsDelSendbox int, IsSend int)
+
+-- Common
+CREATE TABLE PE_Nodes (NodeID int PRIMARY KEY, NodeIdentifier nvarchar(50), NodeType int, ParentID int, ParentPath nvarchar(255), Depth int, RootID int, Child int, arrChildID ntext,
+ PrevID int, NextID int, OrderID int, NodeDir nvarchar(50), ParentDir nvarchar(255), NodeName nvarchar(50), Tips nvarchar(255), Description ntext,
+ NodePicUrl nvarchar(255), Meta_Keywords nvarchar(255), Meta_Description nvarchar(255), ShowOnMenu bit, ShowOnPath bit, ShowOnMap bit, ShowOnList_Index bit,
+ ShowOnList_Parent bit, PurviewType int, Creater nvarchar(50), InheritPurviewFromParent bit, WorkFlowID int, HitsOfHot int, OpenType int, ItemCount int,
+ ItemChecked int, CommentCount int, Custom_Content ntext, IsCreateListPage bit, IsCreateContentPage bit, AutoCreateHtmlType int,
+ ContentPageHtmlRule nvarchar(255), ListPageHtmlRule nvarchar(255), ItemAspxFileName nvarchar(255), RelateNode nvarchar(255), RelateSpecial nvarchar(255),
+ DefaultTemplateFile nvarchar(255), ContainChildTemplateFile nvarchar(255), ItemOpenType int, ItemListOrderType int, UpLoadDirRule nvarchar(255),
+ LinkUrl nvarchar(255), ListPagePostFix nvarchar(50), ListPageSavePathType int, Settings ntext)
+INSERT INTO PE_Nodes (NodeID, NodeIdentifier, NodeType, ParentID, ParentPath, Depth, RootID, Child, arrChildID, PrevID, NextID, OrderID, NodeDir, NodeName, DefaultTemplateFile, Settings)
+ VALUES (-2, N'', 0, -1, N'', 0, 0, 0, N'', 0, 0, 0, N'', N'首页', N'', N'')
+CREATE TABLE PE_Model (ModelID int PRIMARY KEY, ModelName nvarchar(50), IsEshop bit, Description nvarchar(255), TableName nvarchar(50), ItemName nvarchar(50), ItemUnit nvarchar(10),
+ ItemIcon nvarchar(255), IsCountHits bit, Disabled bit, Field ntext, DefaultTemplateFile nvarchar(255), EnableCharge bit, EnableSignin bit,
+ AddInfoFilePath nvarchar(255), ManageInfoFilePath nvarchar(255), PreviewInfoFilePath nvarchar(255), BatchInfoFilePath nvarchar(255), Character ntext,
+ MaxPerUser int, PrintTemplate nvarchar(255), CommentManageTemplate nvarchar(255))
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (1, N'文章', 0, N'PE_U_Article', N'文章', N'篇', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (2, N'软件', 0, N'PE_U_Soft', N'软件', N'个', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (3, N'图片', 0, N'PE_U_Photo', N'图片', N'张', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (4, N'商品', 1, N'PE_U_Product', N'商品', N'件', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (5, N'转向链接', 0, N'PE_U_RedirectLink', N'转向链接', N'个', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (6, N'公告', 0, N'PE_U_Announce', N'公告', N'条', 0)
+INSERT INTO PE_Model (ModelID, ModelName, IsEshop, TableName, ItemName, ItemUnit, Disabled) VALUES (7, N'留言', 0, N'PE_U_GuestBook', N'留言', N'条', 0)
+CREATE TABLE PE_U_Article (ID int PRIMARY KEY, TitleIntact nvarchar(255), Subheading nvarchar(255), Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255), IncludePic int,
+ Content ntext, TitleFontColor nvarchar(20), Intro ntext, Stars int, PaginationType int, MaxCharPerPage int)
+CREATE TABLE PE_U_Soft (ID int PRIMARY KEY, SoftVersion nvarchar(50), Author nvarchar(50), CopyFrom nvarchar(50), DemoUrl nvarchar(255), Keyword nvarchar(255), OperatingSystem nvarchar(255),
+ SoftType nvarchar(50), SoftLanguage nvarchar(50), CopyrightType nvarchar(50), SoftSize int, RegUrl nvarchar(255), SoftIntro ntext, DownloadUrl ntext, DecompressPassword nvarchar(50),
+ arrServerName ntext, Stars int)
+CREATE TABLE PE_U_Photo (ID int PRIMARY KEY, Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255), PhotoUrl ntext, PhotoIntro ntext, Stars int)
+CREATE TABLE PE_U_Product (ID int PRIMARY KEY, ProductModel nvarchar(50), ProductStandard nvarchar(50), UploadFiles ntext)
+CREATE TABLE PE_U_RedirectLink (ID int PRIMARY KEY, RedirectLink nvarchar(255))
+CREATE TABLE PE_U_Announce (ID int PRIMARY KEY, Content ntext, Author nvarchar(50), IsSelected bit, ShowType int, OutTime int, DateAndTime datetime)
+CREATE TABLE PE_U_GuestBook (ID int PRIMARY KEY, GuestName nvarchar(50), GuestOicq nvarchar(50), GuestMsn nvarchar(100), GuestEmail nvarchar(100), GuestHomepage nvarchar(255),
+ GuestImages nvarchar(50), GuestIP nvarchar(50), GuestContent ntext, ReplyNum int, LastReplyContent ntext, LastReplyGuest nvarchar(50), LastReplyTime datetime,
+ LastReplyTitle nvarchar(255), GuestReply ntext, GuestReplyAdmin nvarchar(50), GuestReplyDateTime datetime, GuestIsPrivate bit, ReplyIsPrivate bit,
+ GuestContentLength int, GuestFace nvarchar(50))
+CREATE TABLE PE_Nodes_Model_Template (NodeID int, ModelID int, DefaultTemplateFile nvarchar(255))
+CREATE TABLE PE_Keywords (KeywordID int IDENTITY(1,1) PRIMARY KEY, KeywordText nvarchar(50), KeywordType int, Priority int, Hits int, LastUseTime datetime, arrGeneralID ntext, QuoteTimes int)
+CREATE TABLE PE_CommonModel (GeneralId int PRIMARY KEY, NodeId int, ModelId int, ItemId int, TableName nvarchar(50), Title nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int,
+ WeekHits int, MonthHits int, LinkType int, UpdateTime datetime, CreateTime datetime, TemplateFile nvarchar(255), Status int, EliteLevel int, Priority int,
+ CommentAudited int, CommentUnAudited int, SigninType int, InputTime datetime, PassedTime datetime, Editor nvarchar(50), LastHitTime datetime,
+ DefaultPicUrl nvarchar(255), UploadFiles ntext, PinyinTitle nvarchar(255))
+CREATE TABLE PE_SigninContent (GeneralID int, Title nvarchar(255), SigninType int, Priority int, EndTime datetime, Status int)
+CREATE TABLE PE_SigninLog (GeneralID int, UserName nvarchar(50), IsSignin bit, SigninTime datetime, IP nvarchar(50))
+CREATE TABLE PE_ContentCharge (GeneralID int PRIMARY KEY, ChargeType int, InfoPoint int, PitchTime int, ReadTimes int, DividePercent int)
+CREATE TABLE PE_FriendSite (ID int PRIMARY KEY, KindID int, LinkType int, SiteName nvarchar(50), SiteUrl nvarchar(255), SiteIntro ntext, LogoUrl nvarchar(255), SiteAdmin nvarchar(50),
+ Email nvarchar(100), Hits int, Elite bit, OnTop bit, Passed bit, UpdateTime datetime)
+CREATE TABLE PE_Comment (CommentId int PRIMARY KEY, GeneralId int, TopicId int, CommentTitle nvarchar(255), Email nvarchar(100), Content ntext, Face nvarchar(50),
+ UpdateDateTime datetime, Position int, Status int, Agree int, Oppose int, Neutral int, Score int, IP nvarchar(50), IsElite bit, IsPrivate bit,
+ UserName nvarchar(50), Reply ntext, ReplyAdmin nvarchar(50), ReplyDatetime datetime, ReplyIsPrivate bit)
+CREATE TABLE PE_Favorite (FavoriteID int PRIMARY KEY, UserID int, InfoID int, FavoriteTime datetime)
+CREATE TABLE PE_DownloadError (ErrorID int PRIMARY KEY, InfoID int, ErrorTimes int, ErrorDate datetime)
+CREATE TABLE PE_DownServer (ServerID int PRIMARY KEY, ServerName nvarchar(50), ServerUrl nvarchar(255), ServerLogo nvarchar(255), OrderID int, ShowType int)
+CREATE TABLE PE_WordReplaceItem (ItemID int PRIMARY KEY, SourceWord nvarchar(50), TargetWord nvarchar(255), ReplaceType int, ScopesType int, ReplaceTimes int, Priority int, OpenType int,
+ Title nvarchar(255), IsEnabled bit)
+CREATE TABLE PE_Specials (SpecialID int PRIMARY KEY, SpecialCategoryID int, SpecialName nvarchar(50), SpecialDir nvarchar(50), SpecialPic nvarchar(255), Description ntext, OrderId int,
+ OpenType int, IsElite bit)
+CREATE TABLE PE_SpecialCategory (SpecialCategoryID int PRIMARY KEY, SpecialCategoryName nvarchar(50), SpecialCategoryDir nvarchar(50), SpecialTemplatePath nvarchar(255), OrderId int,
+ OpenType int, Description ntext)
+CREATE TABLE PE_SpecialInfos (SpecialInfoID int PRIMARY KEY, SpecialID int, GeneralId int)

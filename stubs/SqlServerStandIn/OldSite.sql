@@ -1,0 +1,156 @@
+-- The old site database that the stand-in serves as catalog OldSite: the tables and columns that
+-- the upgrade reads, with a small sample site in them.
+
+-- Every upgrade
+CREATE TABLE PE_TemplateProject (TemplateProjectID int PRIMARY KEY, TemplateProjectName nvarchar(50), IsDefault bit, Intro ntext)
+INSERT INTO PE_TemplateProject VALUES (1, N'默认方案', 1, N'默认模板方案')
+INSERT INTO PE_TemplateProject VALUES (2, N'蓝色''风格', 0, NULL)
+
+CREATE TABLE PE_Config (SiteName nvarchar(50), SiteTitle nvarchar(100), SiteUrl nvarchar(100), InstallDir nvarchar(50), LogoUrl nvarchar(100), BannerUrl nvarchar(100),
+ WebmasterName nvarchar(50), WebmasterEmail nvarchar(100), Copyright ntext, Meta_Keywords ntext, Meta_Description ntext, EnableSoftKey bit, ADDir nvarchar(50), HitsOfHot int,
+ AdminDir nvarchar(50), SiteUrlType int, LockIPType int, LockIP ntext, EnableUserReg bit, EmailCheckReg bit, AdminCheckReg bit, EnableMultiRegPerEmail bit, UserNameLimit int,
+ UserNameMax int, UserName_RegDisabled ntext, RegFields_MustFill ntext, EnableCheckCodeOfLogin bit, EnableCheckCodeOfReg bit, EnableQAofReg bit, QAofReg ntext,
+ PresentExp float, PresentMoney money, PresentPoint int, PresentValidNum int, PresentValidUnit int, MoneyExchangePoint float, MoneyExchangeValidDay float,
+ UserExpExchangePoint float, UserExpExchangeValidDay float, PresentExpPerLogin float, PointName nvarchar(20), PointUnit nvarchar(20), EmailOfRegCheck ntext,
+ MailServer nvarchar(100), MailServerPassWord nvarchar(50), MailServerUserName nvarchar(50), Thumb_DefaultWidth int, Thumb_DefaultHeight int, Thumb_Arithmetic int,
+ Thumb_BackgroundColor nvarchar(20), Watermark_Type int, Watermark_Text nvarchar(100), Watermark_Text_FontName nvarchar(50), Watermark_Text_FontSize int,
+ Watermark_Text_FontColor nvarchar(20), Watermark_Text_Bold bit, Watermark_Position int, Watermark_Position_X int, Watermark_Position_Y int, Watermark_Images_FileName nvarchar(100),
+ EnableGuestBuy bit, TaxRate float, IncludeTax bit, Prefix_OrderFormNum nvarchar(10), Prefix_PaymentNum nvarchar(10), Country nvarchar(50), Province nvarchar(50), City nvarchar(50),
+ PostCode nvarchar(10), EmailOfOrderConfirm ntext, EmailOfSendCard ntext, EmailOfReceiptMoney ntext, MessageOfRefund ntext, EmailOfInvoice ntext, EmailOfDeliver ntext,
+ SMSUserName nvarchar(50), SMSKey nvarchar(50), Mobiles nvarchar(100), SendMessageToAdminWhenOrder bit, MessageOfOrder ntext, MessageOfAddRemit ntext, MessageOfAddIncome ntext,
+ MessageOfAddPayment ntext, MessageOfExchangePoint ntext, MessageOfAddPoint ntext, MessageOfMinusPoint ntext, MessageOfExchangeValid ntext, MessageOfAddValid ntext,
+ MessageOfMinusValid ntext, PayOnlineProvider int, PayOnlineShopID nvarchar(50), PayOnlineKey nvarchar(100), PayOnlineRate float)
+INSERT INTO PE_Config VALUES (N'动易&amp;网站', N'我的网站', N'http://www.example.com', N'/', N'images/logo.gif', N'images/banner.gif',
+ N'站长', N'webmaster@example.com', N'版权所有', N'<meta name="keywords" content="新闻,文章">', N'<meta content="网站描述" name="description">', 1, N'AD', 100,
+ N'Admin', 0, 1, N'127.0.0.1|||10.0.0.1', 1, 0, 1, 0, 4, 20, N'admin', N'Email', 1, 0, 1, N'问1$$$答1$$$问2$$$答2$$$问3$$$答3',
+ 10, 5.5, 20, 30, 1, 10, 2, 100, 50, 1.5, N'点券', N'点', N'请验证{$UserName}',
+ N'smtp.example.com', N'mailpw', N'mailuser', 120, 90, 1,
+ N'#FFFFFF', 1, N'水印', N'宋体', 12,
+ N'#000000', 1, 3, 10, 20, N'images/mark.png',
+ 1, 17.5, 0, N'DD', N'PM', N'中国', N'广东', N'深圳',
+ N'518000', N'订单{$OrderFormNum}已确认', N'卡{$OrderFormNum}', N'收款{$OrderFormNum}', N'退款{$OrderFormNum}', N'发票', N'发货',
+ N'smsuser', N'smskey', N'13800000000', 1, N'新订单{$OrderFormNum}', N'汇款', N'收入',
+ N'支出', N'兑换', N'奖励', N'扣除', N'兑换有效期', N'增加有效期',
+ N'扣除有效期', 2, N'shop001', N'key001', 1.5)
+
+CREATE TABLE PE_Class (ClassID int PRIMARY KEY, ChannelID int, ClassType int, ParentID int, ParentPath nvarchar(100), Depth int, RootID int, Child int, arrChildID ntext,
+ PrevID int, NextID int, OrderID int, ClassDir nvarchar(50), ParentDir nvarchar(100), ClassName nvarchar(50), Tips nvarchar(255), ReadMe ntext, ClassPicUrl nvarchar(255),
+ Meta_Keywords nvarchar(255), Meta_Description nvarchar(255), ClassPurview tinyint, OpenType int, ItemCount int, Custom_Content ntext, TemplateID int, SkinID int, DefaultItemSkin int)
+
+-- UserAdmin
+CREATE TABLE PE_Admin (ID int PRIMARY KEY, AdminName nvarchar(50), Password nvarchar(50), UserName nvarchar(50), Purview int, EnableMultiLogin bit, RndPassword nvarchar(50),
+ LoginTimes int, LastLoginIP nvarchar(50), LastLoginTime datetime, LastLogoutTime datetime)
+INSERT INTO PE_Admin VALUES (1, N'admin', N'7fef6171469e80d3', N'张三', 1, 1, N'abc', 12, N'127.0.0.1', '2008-01-02 03:04:05', '2008-01-02 04:00:00')
+INSERT INTO PE_Admin VALUES (2, N'editor''s', N'49ba59abbe56e057', N'李四', 2, 0, NULL, 0, NULL, '2009-05-06 07:08:09', NULL)
+
+CREATE TABLE PE_UserGroup (GroupID int PRIMARY KEY, GroupName nvarchar(50), GroupIntro nvarchar(255), GroupSetting ntext, GroupType tinyint, arrClass_Browse ntext, arrClass_View ntext, arrClass_Input ntext)
+INSERT INTO PE_UserGroup VALUES (1, N'注册会员', N'普通会员', N'1,1,0', 2, N'1,2', N'1', N'')
+INSERT INTO PE_UserGroup VALUES (2, N'VIP会员', N'贵宾''会员', NULL, 4, N'1,2,3', N'1,2', N'3')
+
+CREATE TABLE PE_User (UserID int PRIMARY KEY, GroupID int, UserName nvarchar(50), UserPassword nvarchar(50), Email nvarchar(100), Question nvarchar(50), Answer nvarchar(50),
+ RegTime datetime, LoginTimes int, LastLoginTime datetime, LastLoginIP nvarchar(50), Balance money, UserPoint int, UserExp int, IsLocked bit, ContacterID int,
+ arrClass_Browse ntext, arrClass_View ntext, arrClass_Input ntext)
+INSERT INTO PE_User VALUES (1, 1, N'王五', N'pw1', N'ww@example.com', N'问题', N'答案', '2007-03-04 05:06:07', 3, '2008-01-01 00:00:00', N'192.168.0.1', 12.5, 100, 10, 0, 1, N'1', N'', N'')
+INSERT INTO PE_User VALUES (2, 2, N'O''Neil', N'pw2', NULL, NULL, NULL, '2008-04-05 06:07:08', 0, NULL, NULL, 0, 0, 0, 1, 2, NULL, N'2', N'3')
+
+CREATE TABLE PE_Friend (ID int PRIMARY KEY, UserName nvarchar(50), FriendName nvarchar(50), AddTime datetime, GroupID tinyint)
+INSERT INTO PE_Friend VALUES (1, N'王五', N'O''Neil', '2008-02-03 04:05:06', 1)
+INSERT INTO PE_Friend VALUES (2, N'O''Neil', N'王五', '2008-03-04 05:06:07', 2)
+
+CREATE TABLE PE_Message (id int PRIMARY KEY, sender nvarchar(50), incept nvarchar(50), title nvarchar(100), content ntext, flag int, sendtime datetime, delR int, delS int, issend int)
+INSERT INTO PE_Message VALUES (1, N'王五', N'O''Neil', N'你好', N'&lt;b&gt;问候&lt;/b&gt;', 0, '2008-05-06 07:08:09', 0, 0, 1)
+INSERT INTO PE_Message VALUES (2, N'O''Neil', N'王五', N'Re: 你好', NULL, 1, '2008-05-07 08:09:10', 1, 0, 1)
+
+-- Common: channels, classes, custom fields, content, comments, specials
+CREATE TABLE PE_Channel (ChannelID int PRIMARY KEY, OrderID int, ChannelDir nvarchar(50), UploadDir nvarchar(50), ChannelType int, ChannelName nvarchar(50), ReadMe ntext,
+ ChannelPicUrl nvarchar(255), Meta_Keywords nvarchar(255), Meta_Description nvarchar(255), Disabled bit, ShowName bit, ShowNameOnPath bit, ChannelPurview int, OpenType int,
+ ItemCount int, ItemChecked int, CommentCount int, Custom_Content ntext, UseCreateHTML int, AutoCreateType int, LinkUrl nvarchar(255), ModuleType int,
+ ChannelShortName nvarchar(20), ChannelItemUnit nvarchar(10), arrEnabledTabs nvarchar(255), Template_Index int, DefaultSkinID int)
+INSERT INTO PE_Channel VALUES (1, 1, N'Article', N'UploadFiles', 1, N'文章中心', N'文章&amp;资讯', NULL, N'<meta name="keywords" content="文章">', N'<meta name="description" content="文章频道">', 0, 1, 1, 0, 0, 2, 2, 1, NULL, 0, 1, NULL, 1, N'文章', N'篇', N'Charge', 3, 1)
+INSERT INTO PE_Channel VALUES (2, 2, N'Soft', N'UploadSoft', 1, N'下载中心', NULL, N'soft.gif', NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 2, N'软件', N'个', NULL, 0, 2)
+INSERT INTO PE_Channel VALUES (3, 3, N'Photo', N'UploadPhoto', 1, N'图片中心', N'图片', NULL, NULL, NULL, 0, 1, 1, 0, 1, 2, 2, 0, NULL, 0, 1, NULL, 3, N'图片', N'张', NULL, 0, 0)
+INSERT INTO PE_Channel VALUES (4, 4, N'GuestBook', N'UploadFiles', 1, N'留言板', N'留言''本', NULL, NULL, NULL, 0, 1, 1, 0, 0, 0, 0, 0, NULL, 0, 1, NULL, 4, N'留言', N'条', NULL, 0, 0)
+INSERT INTO PE_Channel VALUES (5, 5, N'Shop', N'UploadShop', 1, N'商城', NULL, NULL, NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 5, N'商品', N'件', NULL, 0, 0)
+
+INSERT INTO PE_Class VALUES (1, 1, 1, 0, N'0', 0, 1, 1, N'1,2', 0, 3, 1, N'News', N'', N'新闻', N'提示', N'新闻栏目', NULL, NULL, NULL, 0, 0, 2, NULL, 1, 1, 2)
+INSERT INTO PE_Class VALUES (2, 1, 1, 1, N'0,1', 1, 1, 0, N'2', 0, 0, 2, N'China', N'News/', N'国内''新闻', NULL, NULL, NULL, NULL, NULL, 1, 1, 0, NULL, 1, 0, 0)
+INSERT INTO PE_Class VALUES (3, 1, 1, 0, N'0', 0, 3, 0, N'3', 1, 0, 3, N'Tech', N'', N'科技', NULL, NULL, NULL, NULL, NULL, 0, 0, 0, NULL, 0, 2, 0)
+INSERT INTO PE_Class VALUES (4, 2, 1, 0, N'0', 0, 4, 0, N'4', 0, 0, 1, N'Tools', N'', N'工具', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 1)
+INSERT INTO PE_Class VALUES (5, 3, 1, 0, N'0', 0, 5, 0, N'5', 0, 0, 1, N'Scenery', N'', N'风景', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
+INSERT INTO PE_Class VALUES (6, 5, 1, 0, N'0', 0, 6, 0, N'6', 0, 0, 1, N'Phone', N'', N'手机', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
+
+CREATE TABLE PE_Field (FieldID int PRIMARY KEY, ChannelID int, FieldName nvarchar(50), Title nvarchar(50), Tips nvarchar(255), DefaultValue nvarchar(255), EnableNull bit, FieldType int, Options ntext)
+INSERT INTO PE_Field VALUES (1, 1, N'MY_Source', N'出处', N'文章出处', N'本站', 1, 1, NULL)
+INSERT INTO PE_Field VALUES (2, 2, N'MY_Level', N'级别', NULL, NULL, 0, 3, N'高
+中
+低')
+INSERT INTO PE_Field VALUES (3, 3, N'MY_Camera', N'相机', NULL, N'', 1, 2, NULL)
+
+CREATE TABLE PE_NewKeys (ID int PRIMARY KEY, KeyText nvarchar(50), Hits int, LastUseTime datetime)
+INSERT INTO PE_NewKeys VALUES (1, N'新闻', 10, '2008-01-01 10:00:00')
+INSERT INTO PE_NewKeys VALUES (2, N'O''Reilly', 0, NULL)
+
+CREATE TABLE PE_Article (ArticleID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, LinkUrl nvarchar(255), Title nvarchar(255), Inputer nvarchar(50), Hits int,
+ UpdateTime datetime, Editor nvarchar(50), TitleIntact nvarchar(255), Subheading nvarchar(255), Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255), IncludePic int,
+ Content ntext, TitleFontColor nvarchar(20), Intro ntext, Stars int, PaginationType int, MaxCharPerPage int, DefaultPicUrl nvarchar(255), UploadFiles ntext, Receive bit,
+ ReceiveUser ntext, Received ntext, ReceiveType int, SkinID int, TemplateID int, MY_Source nvarchar(255))
+INSERT INTO PE_Article VALUES (1, 1, 2, 0, 3, NULL, N'第一篇''文章', N'admin', 5, '2008-06-01 08:00:00', N'编辑', N'第一篇文章全题', N'副题', N'作者甲', N'本站', N'|新闻|', 1,
+ N'&lt;p&gt;正文[InstallDir_ChannelDir]{$UploadDir}/a.jpg&lt;/p&gt;', N'#FF0000', N'简介', 3, 1, 1000, N'[InstallDir_ChannelDir]{$UploadDir}/a.jpg', N'a.jpg', 0, NULL, NULL, 0, 0, 0, N'新华社')
+INSERT INTO PE_Article VALUES (2, 1, 3, 0, 3, N'http://example.com/x', N'转向链接', N'editor', 0, '2008-06-02 09:00:00', NULL, NULL, NULL, NULL, NULL, NULL, 0,
+ NULL, NULL, NULL, 0, 0, 0, NULL, NULL, 0, NULL, NULL, 0, 0, 0, NULL)
+
+CREATE TABLE PE_Soft (SoftID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, SoftName nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int, WeekHits int,
+ MonthHits int, UpdateTime datetime, Editor nvarchar(50), LastHitTime datetime, SoftPicUrl nvarchar(255), SoftVersion nvarchar(50), Author nvarchar(50), CopyFrom nvarchar(50),
+ DemoUrl nvarchar(255), Keyword nvarchar(255), OperatingSystem nvarchar(255), SoftType nvarchar(50), SoftLanguage nvarchar(50), CopyrightType nvarchar(50), SoftSize int,
+ RegUrl nvarchar(255), SoftIntro ntext, DownloadUrl ntext, DecompressPassword nvarchar(50), Stars int, ChargeType int, InfoPoint int, PitchTime int, ReadTimes int,
+ DividePercent int, SkinID int, TemplateID int, MY_Level nvarchar(255))
+INSERT INTO PE_Soft VALUES (1, 2, 4, 0, 3, N'编辑器', N'admin', 9, 1, 2, 3, '2008-07-01 08:00:00', N'编辑', '2008-07-02 08:00:00', N'soft.gif', N'1.0', N'作者乙', N'本站',
+ NULL, N'|工具|', N'Win2000/XP', N'国产软件', N'简体中文', N'免费版', 1024, NULL, N'好用的&amp;编辑器', N'下载1|http://example.com/a.zip', NULL, 4, 0, 0, 0, 0, 0, 0, 0, N'高')
+INSERT INTO PE_Soft VALUES (2, 2, 4, 0, 3, N'O''Tool', N'editor', 0, 0, 0, 0, '2008-07-03 08:00:00', NULL, NULL, NULL, N'2.0', NULL, NULL,
+ NULL, NULL, NULL, NULL, NULL, NULL, 0, NULL, NULL, NULL, N'pw', 0, 1, 5, 24, 10, 50, 0, 0, NULL)
+
+CREATE TABLE PE_Photo (PhotoID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, PhotoName nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int, WeekHits int,
+ MonthHits int, UpdateTime datetime, Editor nvarchar(50), LastHitTime datetime, PhotoThumb nvarchar(255), Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255),
+ PhotoUrl ntext, PhotoIntro ntext, Stars int, SkinID int, TemplateID int, MY_Camera nvarchar(255))
+INSERT INTO PE_Photo VALUES (1, 3, 5, 0, 3, N'黄山', N'admin', 3, 0, 0, 0, '2008-08-01 08:00:00', N'编辑', NULL, N'thumb.jpg', N'摄影师', N'本站', N'|风景|', N'图1|a.jpg', N'美丽的&amp;黄山', 5, 0, 0, N'尼康')
+INSERT INTO PE_Photo VALUES (2, 3, 5, 0, 3, N'O''Hare', N'editor', 0, 0, 0, 0, '2008-08-02 08:00:00', NULL, NULL, NULL, NULL, NULL, NULL, N'图2|b.jpg', NULL, 0, 0, 0, NULL)
+
+CREATE TABLE PE_Announce (ID int PRIMARY KEY, ChannelID int, Title nvarchar(255), Content ntext, Author nvarchar(50), IsSelected bit, ShowType int, OutTime int, DateAndTime datetime)
+INSERT INTO PE_Announce VALUES (1, 0, N'网站公告', N'&lt;b&gt;欢迎&lt;/b&gt;', N'站长', 1, 0, 10, '2008-01-01 00:00:00')
+INSERT INTO PE_Announce VALUES (2, 1, N'频道''公告', NULL, NULL, 0, 1, 0, '2008-02-01 00:00:00')
+
+CREATE TABLE PE_FriendSite (ID int PRIMARY KEY, KindID int, LinkType int, SiteName nvarchar(50), SiteUrl nvarchar(255), SiteIntro ntext, LogoUrl nvarchar(255), SiteAdmin nvarchar(50),
+ SiteEmail nvarchar(100), Hits int, Elite bit, OnTop bit, Passed bit, UpdateTime datetime)
+INSERT INTO PE_FriendSite VALUES (1, 1, 1, N'友站', N'http://friend.example.com', N'好&amp;站', N'logo.gif', N'管理员', N'a@example.com', 5, 1, 0, 1, '2008-01-05 00:00:00')
+INSERT INTO PE_FriendSite VALUES (2, 0, 2, N'O''Site', N'http://o.example.com', NULL, NULL, NULL, NULL, 0, 0, 1, 0, '2008-01-06 00:00:00')
+
+CREATE TABLE PE_Comment (CommentID int PRIMARY KEY, InfoID int, ModuleType int, Content ntext, WriteTime datetime, Passed bit, Score nvarchar(10), IP nvarchar(50),
+ UserName nvarchar(50), ReplyContent ntext, ReplyName nvarchar(50), ReplyTime datetime)
+INSERT INTO PE_Comment VALUES (1, 1, 1, N'好&amp;文章', '2008-06-03 10:00:00', 1, N'5', N'127.0.0.1', N'王五', N'谢谢', N'admin', '2008-06-04 10:00:00')
+INSERT INTO PE_Comment VALUES (2, 1, 3, N'O''Hare好看', '2008-08-03 10:00:00', 0, N'', N'10.0.0.1', N'{$UserName}', NULL, NULL, NULL)
+
+CREATE TABLE PE_Favorite (ID int PRIMARY KEY, UserID int, InfoID int, ChannelID int, DateAndTime datetime)
+INSERT INTO PE_Favorite VALUES (1, 1, 1, 1, '2008-06-05 10:00:00')
+INSERT INTO PE_Favorite VALUES (2, 2, 1, 2, '2008-07-05 10:00:00')
+
+CREATE TABLE PE_DownError (ErrorID int PRIMARY KEY, InfoID int, ErrorTimes int)
+INSERT INTO PE_DownError VALUES (1, 1, 3)
+INSERT INTO PE_DownError VALUES (2, 2, 1)
+
+CREATE TABLE PE_DownServer (ServerID int PRIMARY KEY, ServerName nvarchar(50), ServerUrl nvarchar(255), ServerLogo nvarchar(255), OrderID int, ShowType int)
+INSERT INTO PE_DownServer VALUES (1, N'电信下载', N'http://dx.example.com', NULL, 1, 0)
+INSERT INTO PE_DownServer VALUES (2, N'O''网通', N'http://wt.example.com', N'wt.gif', 2, 1)
+
+CREATE TABLE PE_KeyLink (ID int PRIMARY KEY, Source nvarchar(50), ReplaceText nvarchar(255), LinkType tinyint, ReplaceType smallint, Priority smallint, OpenType tinyint)
+INSERT INTO PE_KeyLink VALUES (1, N'动易', N'http://www.example.com', 0, 1, 1, 1)
+INSERT INTO PE_KeyLink VALUES (2, N'O''K', NULL, 1, 0, 2, 0)
+
+CREATE TABLE PE_Special (SpecialID int PRIMARY KEY, ChannelID int, SpecialName nvarchar(50), SpecialDir nvarchar(50), SpecialPicUrl nvarchar(255), ReadMe ntext, OrderID int,
+ OpenType int, IsElite bit)
+INSERT INTO PE_Special VALUES (1, 1, N'奥运专题', N'Olympic', NULL, N'奥运&amp;专题', 1, 0, 1)
+INSERT INTO PE_Special VALUES (2, 0, N'O''全站', N'All', N'all.gif', NULL, 2, 1, 0)
+
+CREATE TABLE PE_InfoS (InfoID int PRIMARY KEY, SpecialID int, ItemID int, ModuleType int)
+INSERT INTO PE_InfoS VALUES (1, 1, 1, 1)
+INSERT INTO PE_InfoS VALUES (2, 2, 1, 3)
+INSERT INTO PE_InfoS VALUES (3, 0, 2, 1)
