@@ -112,7 +112,9 @@ namespace UpgradeDatabase
             InitOthorModel();
 
             // This publishes the relation list for later upgrade steps, which read it with the
-            // ChannelModelRelationListKey key.
+            // ChannelModelRelationListKey key and binary-search it, so it is sorted by channel ID
+            // first (the shop channels were appended last).
+            m_ChannelModelRelationList.Sort(new ChannelIDComparer());
             AppDomain.CurrentDomain.SetData(ChannelModelRelationListKey, m_ChannelModelRelationList);
 
             LogMessage.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " 共升级频道" + m_ChannelModelRelationList.Count + "个\r\n");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 
 namespace UpgradeDatabase
@@ -60,9 +61,11 @@ namespace UpgradeDatabase
         { 
         int Id=0;
         // The query uses the target connection, so the matching PE_CommonModel rows must already
-        // be upgraded; ChannelID is matched against ModelId.
+        // be upgraded; ChannelID gives the ModelId through the channel-model relation list.
+        List<ChannelModelRelation> relations = (List<ChannelModelRelation>)AppDomain.CurrentDomain.GetData("ChannelModelRelationList_Key");
+        int index = relations.BinarySearch(new ChannelModelRelation(rdrSource.GetInt32("ChannelID")), new ChannelIDComparer());
         DbCommand cmdSource = ConnTarget.CreateCommand();
-        cmdSource.CommandText = "SELECT GeneralId FROM PE_CommonModel WHERE ItemId=" + rdrSource.GetInt32("InfoID") + " AND ModelId=" + rdrSource.GetInt32("ChannelID");
+        cmdSource.CommandText = "SELECT GeneralId FROM PE_CommonModel WHERE ItemId=" + rdrSource.GetInt32("InfoID") + " AND ModelId=" + (index < 0 ? 0 : relations[index].ModelId);
         // The looked-up GeneralId is converted with CLng to fill InfoID.
         Id = CLng(cmdSource.ExecuteScalar());
         return Id.ToString();

@@ -104,12 +104,13 @@ namespace UpgradeDatabase
         }
 
         /// <summary>
-        /// The old database keeps some text HTML-encoded: "&amp;lt;b&amp;gt;" gives "&lt;b&gt;".
+        /// The old database keeps some text HTML-encoded: "&amp;lt;b&amp;gt;" gives "&lt;b&gt;";
+        /// DBNull gives "", the text of its callers' patterns and templates.
         /// </summary>
         public string GetUnHtmlDecodeString(string name)
         {
             string value = GetString(name);
-            return value == null ? null : WebUtility.HtmlDecode(value);
+            return value == null ? string.Empty : WebUtility.HtmlDecode(value);
         }
 
         /// <summary>

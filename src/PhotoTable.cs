@@ -116,8 +116,8 @@ namespace UpgradeDatabase
 
                 using (NullableDataReader rdrField = new NullableDataReader(cmd.ExecuteReader()))
                 {
-                    // Field definitions are read in FieldID order, but nothing is added to
-                    // oldFieldInfoList, so the extra-column loops below stay empty.
+                    // Field definitions are read in FieldID order into oldFieldInfoList, which the
+                    // extra-column loops below read.
                     while (rdrField.Read())
                     {
                         DradeZo.Model.CommonModel.FieldInfo fieldInfo = new DradeZo.Model.CommonModel.FieldInfo();
@@ -130,6 +130,7 @@ namespace UpgradeDatabase
                         ConvertFieldType(fieldInfo, rdrField);
                         fieldInfo.FieldLevel = 1;
                         fieldInfo.OrderId = oldFieldInfoList.Count + 1;
+                        oldFieldInfoList.Add(fieldInfo);
                     }
                 }
                 // Incremented before both inserts, so the CommonModel row and the model table row

@@ -148,6 +148,7 @@ namespace UpgradeDatabase
                         ConvertFieldType(fieldInfo, rdrField);
                         fieldInfo.FieldLevel = 1;
                         fieldInfo.OrderId = fList.Count + 1;
+                        fList.Add(fieldInfo);
                     }
                 }
 

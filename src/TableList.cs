@@ -37,6 +37,8 @@ namespace UpgradeDatabase
              tableList.Add(new ClassTable());
              tableList.Add(new ChannelFieldToModelTable());
              tableList.Add(new KeywordsTable());
+             // SoftTable reads the new PE_DownServer for each soft's server list.
+             tableList.Add(new DownServerTable());
              tableList.Add(new ArticleTable());
              tableList.Add(new SoftTable());
              tableList.Add(new PhotoTable());
@@ -50,7 +52,6 @@ namespace UpgradeDatabase
              }
              tableList.Add(new FavoriteTable());
              tableList.Add(new DownloadErrorTable());
-             tableList.Add(new DownServerTable());
              tableList.Add(new KeyLinkTable());
            }
            

@@ -66,25 +66,25 @@ CREATE TABLE PE_Channel (ChannelID int PRIMARY KEY, OrderID int, ChannelDir nvar
  ChannelPicUrl nvarchar(255), Meta_Keywords nvarchar(255), Meta_Description nvarchar(255), Disabled bit, ShowName bit, ShowNameOnPath bit, ChannelPurview int, OpenType int,
  ItemCount int, ItemChecked int, CommentCount int, Custom_Content ntext, UseCreateHTML int, AutoCreateType int, LinkUrl nvarchar(255), ModuleType int,
  ChannelShortName nvarchar(20), ChannelItemUnit nvarchar(10), arrEnabledTabs nvarchar(255), Template_Index int, DefaultSkinID int)
-INSERT INTO PE_Channel VALUES (1, 1, N'Article', N'UploadFiles', 1, N'文章中心', N'文章&amp;资讯', NULL, N'<meta name="keywords" content="文章">', N'<meta name="description" content="文章频道">', 0, 1, 1, 0, 0, 2, 2, 1, NULL, 0, 1, NULL, 1, N'文章', N'篇', N'Charge', 3, 1)
-INSERT INTO PE_Channel VALUES (2, 2, N'Soft', N'UploadSoft', 1, N'下载中心', NULL, N'soft.gif', NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 2, N'软件', N'个', NULL, 0, 2)
-INSERT INTO PE_Channel VALUES (3, 3, N'Photo', N'UploadPhoto', 1, N'图片中心', N'图片', NULL, NULL, NULL, 0, 1, 1, 0, 1, 2, 2, 0, NULL, 0, 1, NULL, 3, N'图片', N'张', NULL, 0, 0)
-INSERT INTO PE_Channel VALUES (4, 4, N'GuestBook', N'UploadFiles', 1, N'留言板', N'留言''本', NULL, NULL, NULL, 0, 1, 1, 0, 0, 0, 0, 0, NULL, 0, 1, NULL, 4, N'留言', N'条', NULL, 0, 0)
-INSERT INTO PE_Channel VALUES (5, 5, N'Shop', N'UploadShop', 1, N'商城', NULL, NULL, NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 5, N'商品', N'件', NULL, 0, 0)
+INSERT INTO PE_Channel VALUES (3, 1, N'Article', N'UploadFiles', 1, N'文章中心', N'文章&amp;资讯', NULL, N'<meta name="keywords" content="文章">', N'<meta name="description" content="文章频道">', 0, 1, 1, 0, 0, 2, 2, 1, NULL, 0, 1, NULL, 1, N'文章', N'篇', N'Charge', 3, 1)
+INSERT INTO PE_Channel VALUES (4, 2, N'Soft', N'UploadSoft', 1, N'下载中心', NULL, N'soft.gif', NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 2, N'软件', N'个', NULL, 0, 2)
+INSERT INTO PE_Channel VALUES (5, 3, N'Photo', N'UploadPhoto', 1, N'图片中心', N'图片', NULL, NULL, NULL, 0, 1, 1, 0, 1, 2, 2, 0, NULL, 0, 1, NULL, 3, N'图片', N'张', NULL, 0, 0)
+INSERT INTO PE_Channel VALUES (2, 4, N'GuestBook', N'UploadFiles', 1, N'留言板', N'留言''本', NULL, NULL, NULL, 0, 1, 1, 0, 0, 0, 0, 0, NULL, 0, 1, NULL, 4, N'留言', N'条', NULL, 0, 0)
+INSERT INTO PE_Channel VALUES (1, 5, N'Shop', N'UploadShop', 1, N'商城', NULL, NULL, NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 5, N'商品', N'件', NULL, 0, 0)
 
-INSERT INTO PE_Class VALUES (1, 1, 1, 0, N'0', 0, 1, 1, N'1,2', 0, 3, 1, N'News', N'', N'新闻', N'提示', N'新闻栏目', NULL, NULL, NULL, 0, 0, 2, NULL, 1, 1, 2)
-INSERT INTO PE_Class VALUES (2, 1, 1, 1, N'0,1', 1, 1, 0, N'2', 0, 0, 2, N'China', N'News/', N'国内''新闻', NULL, NULL, NULL, NULL, NULL, 1, 1, 0, NULL, 1, 0, 0)
-INSERT INTO PE_Class VALUES (3, 1, 1, 0, N'0', 0, 3, 0, N'3', 1, 0, 3, N'Tech', N'', N'科技', NULL, NULL, NULL, NULL, NULL, 0, 0, 0, NULL, 0, 2, 0)
-INSERT INTO PE_Class VALUES (4, 2, 1, 0, N'0', 0, 4, 0, N'4', 0, 0, 1, N'Tools', N'', N'工具', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 1)
-INSERT INTO PE_Class VALUES (5, 3, 1, 0, N'0', 0, 5, 0, N'5', 0, 0, 1, N'Scenery', N'', N'风景', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
-INSERT INTO PE_Class VALUES (6, 5, 1, 0, N'0', 0, 6, 0, N'6', 0, 0, 1, N'Phone', N'', N'手机', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
+INSERT INTO PE_Class VALUES (1, 3, 1, 0, N'0', 0, 1, 1, N'1,2', 0, 3, 1, N'News', N'', N'新闻', N'提示', N'新闻栏目', NULL, NULL, NULL, 0, 0, 2, NULL, 1, 1, 2)
+INSERT INTO PE_Class VALUES (2, 3, 1, 1, N'0,1', 1, 1, 0, N'2', 0, 0, 2, N'China', N'News/', N'国内''新闻', NULL, NULL, NULL, NULL, NULL, 1, 1, 0, NULL, 1, 0, 0)
+INSERT INTO PE_Class VALUES (3, 3, 1, 0, N'0', 0, 3, 0, N'3', 1, 0, 3, N'Tech', N'', N'科技', NULL, NULL, NULL, NULL, NULL, 0, 0, 0, NULL, 0, 2, 0)
+INSERT INTO PE_Class VALUES (4, 4, 1, 0, N'0', 0, 4, 0, N'4', 0, 0, 1, N'Tools', N'', N'工具', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 1)
+INSERT INTO PE_Class VALUES (5, 5, 1, 0, N'0', 0, 5, 0, N'5', 0, 0, 1, N'Scenery', N'', N'风景', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
+INSERT INTO PE_Class VALUES (6, 1, 1, 0, N'0', 0, 6, 0, N'6', 0, 0, 1, N'Phone', N'', N'手机', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
 
 CREATE TABLE PE_Field (FieldID int PRIMARY KEY, ChannelID int, FieldName nvarchar(50), Title nvarchar(50), Tips nvarchar(255), DefaultValue nvarchar(255), EnableNull bit, FieldType int, Options ntext)
-INSERT INTO PE_Field VALUES (1, 1, N'MY_Source', N'出处', N'文章出处', N'本站', 1, 1, NULL)
-INSERT INTO PE_Field VALUES (2, 2, N'MY_Level', N'级别', NULL, NULL, 0, 3, N'高
+INSERT INTO PE_Field VALUES (1, 3, N'MY_Source', N'出处', N'文章出处', N'本站', 1, 1, NULL)
+INSERT INTO PE_Field VALUES (2, 4, N'MY_Level', N'级别', NULL, NULL, 0, 3, N'高
 中
 低')
-INSERT INTO PE_Field VALUES (3, 3, N'MY_Camera', N'相机', NULL, N'', 1, 2, NULL)
+INSERT INTO PE_Field VALUES (3, 5, N'MY_Camera', N'相机', NULL, N'', 1, 2, NULL)
 
 CREATE TABLE PE_NewKeys (ID int PRIMARY KEY, KeyText nvarchar(50), Hits int, LastUseTime datetime)
 INSERT INTO PE_NewKeys VALUES (1, N'新闻', 10, '2008-01-01 10:00:00')
@@ -94,9 +94,9 @@ CREATE TABLE PE_Article (ArticleID int PRIMARY KEY, ChannelID int, ClassID int, 
  UpdateTime datetime, Editor nvarchar(50), TitleIntact nvarchar(255), Subheading nvarchar(255), Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255), IncludePic int,
  Content ntext, TitleFontColor nvarchar(20), Intro ntext, Stars int, PaginationType int, MaxCharPerPage int, DefaultPicUrl nvarchar(255), UploadFiles ntext, Receive bit,
  ReceiveUser ntext, Received ntext, ReceiveType int, SkinID int, TemplateID int, MY_Source nvarchar(255))
-INSERT INTO PE_Article VALUES (1, 1, 2, 0, 3, NULL, N'第一篇''文章', N'admin', 5, '2008-06-01 08:00:00', N'编辑', N'第一篇文章全题', N'副题', N'作者甲', N'本站', N'|新闻|', 1,
+INSERT INTO PE_Article VALUES (1, 3, 2, 0, 3, NULL, N'第一篇''文章', N'admin', 5, '2008-06-01 08:00:00', N'编辑', N'第一篇文章全题', N'副题', N'作者甲', N'本站', N'|新闻|', 1,
  N'&lt;p&gt;正文[InstallDir_ChannelDir]{$UploadDir}/a.jpg&lt;/p&gt;', N'#FF0000', N'简介', 3, 1, 1000, N'[InstallDir_ChannelDir]{$UploadDir}/a.jpg', N'a.jpg', 0, NULL, NULL, 0, 0, 0, N'新华社')
-INSERT INTO PE_Article VALUES (2, 1, 3, 0, 3, N'http://example.com/x', N'转向链接', N'editor', 0, '2008-06-02 09:00:00', NULL, NULL, NULL, NULL, NULL, NULL, 0,
+INSERT INTO PE_Article VALUES (2, 3, 3, 0, 3, N'http://example.com/x', N'转向链接', N'editor', 0, '2008-06-02 09:00:00', NULL, NULL, NULL, NULL, NULL, NULL, 0,
  NULL, NULL, NULL, 0, 0, 0, NULL, NULL, 0, NULL, NULL, 0, 0, 0, NULL)
 
 CREATE TABLE PE_Soft (SoftID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, SoftName nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int, WeekHits int,
@@ -104,20 +104,20 @@ CREATE TABLE PE_Soft (SoftID int PRIMARY KEY, ChannelID int, ClassID int, Delete
  DemoUrl nvarchar(255), Keyword nvarchar(255), OperatingSystem nvarchar(255), SoftType nvarchar(50), SoftLanguage nvarchar(50), CopyrightType nvarchar(50), SoftSize int,
  RegUrl nvarchar(255), SoftIntro ntext, DownloadUrl ntext, DecompressPassword nvarchar(50), Stars int, ChargeType int, InfoPoint int, PitchTime int, ReadTimes int,
  DividePercent int, SkinID int, TemplateID int, MY_Level nvarchar(255))
-INSERT INTO PE_Soft VALUES (1, 2, 4, 0, 3, N'编辑器', N'admin', 9, 1, 2, 3, '2008-07-01 08:00:00', N'编辑', '2008-07-02 08:00:00', N'soft.gif', N'1.0', N'作者乙', N'本站',
- NULL, N'|工具|', N'Win2000/XP', N'国产软件', N'简体中文', N'免费版', 1024, NULL, N'好用的&amp;编辑器', N'下载1|http://example.com/a.zip', NULL, 4, 0, 0, 0, 0, 0, 0, 0, N'高')
-INSERT INTO PE_Soft VALUES (2, 2, 4, 0, 3, N'O''Tool', N'editor', 0, 0, 0, 0, '2008-07-03 08:00:00', NULL, NULL, NULL, N'2.0', NULL, NULL,
+INSERT INTO PE_Soft VALUES (1, 4, 4, 0, 3, N'编辑器', N'admin', 9, 1, 2, 3, '2008-07-01 08:00:00', N'编辑', '2008-07-02 08:00:00', N'soft.gif', N'1.0', N'作者乙', N'本站',
+ NULL, N'|工具|', N'Win2000/XP', N'国产软件', N'简体中文', N'免费版', 1024, NULL, N'好用的&amp;编辑器', N'@@@soft/a.zip', NULL, 4, 0, 0, 0, 0, 0, 0, 0, N'高')
+INSERT INTO PE_Soft VALUES (2, 4, 4, 0, 3, N'O''Tool', N'editor', 0, 0, 0, 0, '2008-07-03 08:00:00', NULL, NULL, NULL, N'2.0', NULL, NULL,
  NULL, NULL, NULL, NULL, NULL, NULL, 0, NULL, NULL, NULL, N'pw', 0, 1, 5, 24, 10, 50, 0, 0, NULL)
 
 CREATE TABLE PE_Photo (PhotoID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, PhotoName nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int, WeekHits int,
  MonthHits int, UpdateTime datetime, Editor nvarchar(50), LastHitTime datetime, PhotoThumb nvarchar(255), Author nvarchar(50), CopyFrom nvarchar(50), Keyword nvarchar(255),
  PhotoUrl ntext, PhotoIntro ntext, Stars int, SkinID int, TemplateID int, MY_Camera nvarchar(255))
-INSERT INTO PE_Photo VALUES (1, 3, 5, 0, 3, N'黄山', N'admin', 3, 0, 0, 0, '2008-08-01 08:00:00', N'编辑', NULL, N'thumb.jpg', N'摄影师', N'本站', N'|风景|', N'图1|a.jpg', N'美丽的&amp;黄山', 5, 0, 0, N'尼康')
-INSERT INTO PE_Photo VALUES (2, 3, 5, 0, 3, N'O''Hare', N'editor', 0, 0, 0, 0, '2008-08-02 08:00:00', NULL, NULL, NULL, NULL, NULL, NULL, N'图2|b.jpg', NULL, 0, 0, 0, NULL)
+INSERT INTO PE_Photo VALUES (1, 5, 5, 0, 3, N'黄山', N'admin', 3, 0, 0, 0, '2008-08-01 08:00:00', N'编辑', NULL, N'thumb.jpg', N'摄影师', N'本站', N'|风景|', N'图1|a.jpg', N'美丽的&amp;黄山', 5, 0, 0, N'尼康')
+INSERT INTO PE_Photo VALUES (2, 5, 5, 0, 3, N'O''Hare', N'editor', 0, 0, 0, 0, '2008-08-02 08:00:00', NULL, NULL, NULL, NULL, NULL, NULL, N'图2|b.jpg', NULL, 0, 0, 0, NULL)
 
 CREATE TABLE PE_Announce (ID int PRIMARY KEY, ChannelID int, Title nvarchar(255), Content ntext, Author nvarchar(50), IsSelected bit, ShowType int, OutTime int, DateAndTime datetime)
 INSERT INTO PE_Announce VALUES (1, 0, N'网站公告', N'&lt;b&gt;欢迎&lt;/b&gt;', N'站长', 1, 0, 10, '2008-01-01 00:00:00')
-INSERT INTO PE_Announce VALUES (2, 1, N'频道''公告', NULL, NULL, 0, 1, 0, '2008-02-01 00:00:00')
+INSERT INTO PE_Announce VALUES (2, 3, N'频道''公告', NULL, NULL, 0, 1, 0, '2008-02-01 00:00:00')
 
 CREATE TABLE PE_FriendSite (ID int PRIMARY KEY, KindID int, LinkType int, SiteName nvarchar(50), SiteUrl nvarchar(255), SiteIntro ntext, LogoUrl nvarchar(255), SiteAdmin nvarchar(50),
  SiteEmail nvarchar(100), Hits int, Elite bit, OnTop bit, Passed bit, UpdateTime datetime)
@@ -130,8 +130,8 @@ INSERT INTO PE_Comment VALUES (1, 1, 1, N'好&amp;文章', '2008-06-03 10:00:00'
 INSERT INTO PE_Comment VALUES (2, 1, 3, N'O''Hare好看', '2008-08-03 10:00:00', 0, N'', N'10.0.0.1', N'{$UserName}', NULL, NULL, NULL)
 
 CREATE TABLE PE_Favorite (ID int PRIMARY KEY, UserID int, InfoID int, ChannelID int, DateAndTime datetime)
-INSERT INTO PE_Favorite VALUES (1, 1, 1, 1, '2008-06-05 10:00:00')
-INSERT INTO PE_Favorite VALUES (2, 2, 1, 2, '2008-07-05 10:00:00')
+INSERT INTO PE_Favorite VALUES (1, 1, 1, 3, '2008-06-05 10:00:00')
+INSERT INTO PE_Favorite VALUES (2, 2, 1, 4, '2008-07-05 10:00:00')
 
 CREATE TABLE PE_DownError (ErrorID int PRIMARY KEY, InfoID int, ErrorTimes int)
 INSERT INTO PE_DownError VALUES (1, 1, 3)
@@ -147,7 +147,7 @@ INSERT INTO PE_KeyLink VALUES (2, N'O''K', NULL, 1, 0, 2, 0)
 
 CREATE TABLE PE_Special (SpecialID int PRIMARY KEY, ChannelID int, SpecialName nvarchar(50), SpecialDir nvarchar(50), SpecialPicUrl nvarchar(255), ReadMe ntext, OrderID int,
  OpenType int, IsElite bit)
-INSERT INTO PE_Special VALUES (1, 1, N'奥运专题', N'Olympic', NULL, N'奥运&amp;专题', 1, 0, 1)
+INSERT INTO PE_Special VALUES (1, 3, N'奥运专题', N'Olympic', NULL, N'奥运&amp;专题', 1, 0, 1)
 INSERT INTO PE_Special VALUES (2, 0, N'O''全站', N'All', N'all.gif', NULL, 2, 1, 0)
 
 CREATE TABLE PE_InfoS (InfoID int PRIMARY KEY, SpecialID int, ItemID int, ModuleType int)

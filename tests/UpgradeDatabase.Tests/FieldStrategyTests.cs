@@ -69,6 +69,7 @@ namespace UpgradeDatabase.Tests
 
             Assert.Null(rdr.GetString("Gone"));
             Assert.Null(rdr.GetNullableDateTime("Gone"));
+            Assert.Equal("", rdr.GetUnHtmlDecodeString("Gone"));
             Assert.Equal(0, rdr.GetInt32("Gone"));
             Assert.False(rdr.GetBoolean("Gone"));
             Assert.Equal("''", rdr.GetInsertString("Gone"));
