@@ -74,3 +74,15 @@ CREATE TABLE PE_Specials (SpecialID int PRIMARY KEY, SpecialCategoryID int, Spec
 CREATE TABLE PE_SpecialCategory (SpecialCategoryID int PRIMARY KEY, SpecialCategoryName nvarchar(50), SpecialCategoryDir nvarchar(50), SpecialTemplatePath nvarchar(255), OrderId int,
  OpenType int, Description ntext)
 CREATE TABLE PE_SpecialInfos (SpecialInfoID int PRIMARY KEY, SpecialID int, GeneralId int)
+
+-- Ad
+CREATE TABLE PE_Advertisement (ADID int PRIMARY KEY, UserID int, ADType int, ADName nvarchar(50), ImgUrl nvarchar(255), ImgWidth int, ImgHeight int, FlashWmode int, ADIntro ntext,
+ LinkUrl nvarchar(255), LinkTarget int, LinkAlt nvarchar(255), Priority int, Setting ntext, CountView bit, Views int, CountClick bit, Clicks int, Passed bit)
+CREATE TABLE PE_AdZone (ZoneID int PRIMARY KEY, ZoneName nvarchar(50), ZoneJSName nvarchar(50), ZoneIntro nvarchar(255), ZoneType int, DefaultSetting bit, ZoneSetting ntext,
+ ZoneWidth int, ZoneHeight int, Active bit, ShowType int, UpdateTime datetime)
+CREATE TABLE PE_Zone_Advertisement (ZoneID int, ADID int)
+
+-- Author
+CREATE TABLE PE_Author (ID int PRIMARY KEY, AuthorName nvarchar(50), Sex int, Photo nvarchar(255), Intro ntext, Passed bit, OnTop bit, IsElite bit, LastUseTime datetime)
+CREATE TABLE PE_Source (ID int PRIMARY KEY, SourceName nvarchar(50), Photo nvarchar(255), Intro ntext, Address nvarchar(255), Tel nvarchar(50), Passed bit, OnTop bit, IsElite bit,
+ LastUseTime datetime)

@@ -154,3 +154,38 @@ CREATE TABLE PE_InfoS (InfoID int PRIMARY KEY, SpecialID int, ItemID int, Module
 INSERT INTO PE_InfoS VALUES (1, 1, 1, 1)
 INSERT INTO PE_InfoS VALUES (2, 2, 1, 3)
 INSERT INTO PE_InfoS VALUES (3, 0, 2, 1)
+
+-- Guest
+CREATE TABLE PE_GuestKind (KindID int PRIMARY KEY, KindName nvarchar(50), ReadMe ntext, OrderID int)
+INSERT INTO PE_GuestKind VALUES (1, N'建议', N'网站&amp;建议', 1)
+INSERT INTO PE_GuestKind VALUES (2, N'O''问题', NULL, 2)
+
+CREATE TABLE PE_GuestBook (GuestID int PRIMARY KEY, KindID int, TopicID int, GuestIsPassed bit, GuestTitle nvarchar(255), GuestName nvarchar(50), GuestDatetime datetime,
+ GuestOicq nvarchar(50), GuestMsn nvarchar(100), GuestEmail nvarchar(100), GuestHomepage nvarchar(255), GuestImages nvarchar(50), GuestIP nvarchar(50), GuestContent ntext,
+ ReplyNum int, LastReplyContent ntext, LastReplyGuest nvarchar(50), LastReplyTime datetime, LastReplyTitle nvarchar(255), GuestReply ntext, GuestReplyAdmin nvarchar(50),
+ GuestReplyDateTime datetime, GuestIsPrivate bit, ReplyIsPrivate bit, GuestContentLength int, GuestFace nvarchar(50), ChannelID int)
+INSERT INTO PE_GuestBook VALUES (1, 1, 0, 1, N'第一条留言', N'访客甲', '2008-09-01 10:00:00', N'12345', N'a@msn.com', N'a@example.com', N'http://a.example.com', N'01', N'127.0.0.1',
+ N'&lt;p&gt;留言内容&lt;/p&gt;', 1, N'回复内容', N'访客乙', '2008-09-02 10:00:00', N'Re: 第一条留言', N'管理员回复', N'admin', '2008-09-03 10:00:00', 0, 0, 20, N'1', 2)
+INSERT INTO PE_GuestBook VALUES (2, 2, 1, 0, N'Re: 第一条留言', N'O''Brien', '2008-09-02 10:00:00', NULL, NULL, NULL, NULL, NULL, N'10.0.0.2',
+ N'回复''内容', 0, NULL, NULL, NULL, NULL, NULL, NULL, NULL, 1, 0, 8, NULL, 2)
+
+-- Ad
+CREATE TABLE PE_Advertisement (ADID int PRIMARY KEY, UserID int, ADType int, ADName nvarchar(50), ImgUrl nvarchar(255), ImgWidth int, ImgHeight int, FlashWmode int, ADIntro ntext,
+ LinkUrl nvarchar(255), LinkTarget int, LinkAlt nvarchar(255), Priority nvarchar(10), Setting ntext, CountView bit, Views int, CountClick bit, Clicks int, Passed bit, ZoneID nvarchar(255))
+INSERT INTO PE_Advertisement VALUES (1, 0, 1, N'首页横幅', N'ad/banner.gif', 468, 60, 0, N'横幅&amp;广告', N'http://ad.example.com', 1, N'广告', N'5', NULL, 1, 100, 1, 10, 1, N'1,2')
+INSERT INTO PE_Advertisement VALUES (2, 1, 2, N'O''Flash', NULL, 0, 0, 1, NULL, NULL, 0, NULL, N'', N'loop', 0, 0, 0, 0, 0, N'2, x,')
+
+CREATE TABLE PE_AdZone (ZoneID int PRIMARY KEY, ZoneName nvarchar(50), ZoneJSName nvarchar(50), ZoneIntro nvarchar(255), ZoneType int, DefaultSetting bit, ZoneSetting ntext,
+ ZoneWidth int, ZoneHeight int, Active bit, ShowType int, UpdateTime datetime)
+INSERT INTO PE_AdZone VALUES (1, N'首页顶部', N'top.js', N'顶部', 1, 1, N'a&amp;b', 468, 60, 1, 1, '2008-10-01 10:00:00')
+INSERT INTO PE_AdZone VALUES (2, N'O''侧栏', N'side.js', NULL, 2, 0, NULL, 120, 600, 0, 3, '2008-10-02 10:00:00')
+
+-- Author
+CREATE TABLE PE_Author (ID int PRIMARY KEY, AuthorName nvarchar(50), Sex int, Photo nvarchar(255), Intro ntext, Passed bit, OnTop bit, IsElite bit, LastUseTime datetime)
+INSERT INTO PE_Author VALUES (1, N'鲁迅', 1, N'UploadFiles/AuthorPic/lx.jpg', N'作家&amp;思想家', 1, 1, 0, '2008-01-01 00:00:00')
+INSERT INTO PE_Author VALUES (2, N'O''Henry', 0, NULL, NULL, 0, 0, 1, NULL)
+
+CREATE TABLE PE_CopyFrom (ID int PRIMARY KEY, SourceName nvarchar(50), Photo nvarchar(255), Intro ntext, Address nvarchar(255), Tel nvarchar(50), Passed bit, OnTop bit, IsElite bit,
+ LastUseTime datetime)
+INSERT INTO PE_CopyFrom VALUES (1, N'新华社', N'UploadFiles/CopyFromPic/xh.gif', N'通讯社', N'北京', N'010-1234', 1, 0, 1, '2008-02-01 00:00:00')
+INSERT INTO PE_CopyFrom VALUES (2, N'O''Times', NULL, NULL, NULL, NULL, 0, 1, 0, NULL)
