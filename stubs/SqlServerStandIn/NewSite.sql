@@ -86,3 +86,46 @@ CREATE TABLE PE_Zone_Advertisement (ZoneID int, ADID int)
 CREATE TABLE PE_Author (ID int PRIMARY KEY, AuthorName nvarchar(50), Sex int, Photo nvarchar(255), Intro ntext, Passed bit, OnTop bit, IsElite bit, LastUseTime datetime)
 CREATE TABLE PE_Source (ID int PRIMARY KEY, SourceName nvarchar(50), Photo nvarchar(255), Intro ntext, Address nvarchar(255), Tel nvarchar(50), Passed bit, OnTop bit, IsElite bit,
  LastUseTime datetime)
+
+-- Crm
+CREATE TABLE PE_Client (ClientID int PRIMARY KEY, ParentID int, ClientNum nvarchar(50), ClientType int, ClientName nvarchar(100), ShortedForm nvarchar(50), Area int, ClientField int,
+ ValueLevel int, CreditLevel int, Importance int, ConnectionLevel int, GroupID int, SourceType int, PhaseType int, Remark ntext, VisitTimes int, ServiceTimes int,
+ ComplainTimes int, LastVisitTime datetime, LastServiceTime datetime, LastComplainTime datetime, CreateTime datetime, UpdateTime datetime, Owner nvarchar(50), Balance money)
+CREATE TABLE PE_Contacter (ContacterID int PRIMARY KEY, UserName nvarchar(50), ClientID int, ParentID int, UserType int, TrueName nvarchar(50), Sex int, Title nvarchar(50),
+ Company nvarchar(100), Department nvarchar(50), Position nvarchar(50), Operation nvarchar(50), CompanyAddress nvarchar(255), Email nvarchar(100), Homepage nvarchar(255),
+ QQ nvarchar(20), ICQ nvarchar(20), MSN nvarchar(100), Yahoo nvarchar(100), UC nvarchar(20), Aim nvarchar(50), OfficePhone nvarchar(50), PHS nvarchar(50), Fax nvarchar(50),
+ NativePlace nvarchar(50), Nation nvarchar(50), Birthday datetime, IDCard nvarchar(50), Marriage int, Family ntext, Income int, Education int, GraduateFrom nvarchar(100),
+ InterestsOfLife nvarchar(255), InterestsOfCulture nvarchar(255), InterestsOfAmusement nvarchar(255), InterestsOfSport nvarchar(255), InterestsOfOther nvarchar(255),
+ CreateTime datetime, UpdateTime datetime, Owner nvarchar(50))
+CREATE TABLE PE_Company (CompanyID int PRIMARY KEY, ClientID int, CompanyName nvarchar(100), Country nvarchar(50), Province nvarchar(50), City nvarchar(50), Address nvarchar(255),
+ ZipCode nvarchar(10), Phone nvarchar(50), Fax nvarchar(50), Homepage nvarchar(255), BankOfDeposit nvarchar(100), BankAccount nvarchar(50), TaxNum nvarchar(50), StatusInField int,
+ CompanySize int, BusinessScope nvarchar(255), AnnualSales nvarchar(50), ManagementForms int, RegisteredCapital nvarchar(50), CompanyIntro ntext, CompanyPic nvarchar(255))
+CREATE TABLE PE_ComplainItem (ItemID int PRIMARY KEY, ClientID int, ContacterID int, ComplainType int, ComplainMode int, Title nvarchar(255), Content ntext, FirstReceiver nvarchar(50),
+ DateAndTime datetime, MagnitudeOfExigence int, Process ntext, Processor nvarchar(50), Result nvarchar(255), EndTime datetime, Feedback ntext, ConfirmTime datetime,
+ ConfirmCaller nvarchar(50), ConfirmScore int, ConfirmFeedback nvarchar(255), Status int, CurrentOwner nvarchar(50), Remark ntext)
+CREATE TABLE PE_ServiceItem (ItemID int IDENTITY(1,1) PRIMARY KEY, ClientID int, ContacterID int, OrderID int, ServiceTime datetime, ServiceType nvarchar(50), ServiceMode nvarchar(50),
+ ServiceTitle nvarchar(255), ServiceContent ntext, ServiceResult int, TakeTime int, Processor nvarchar(50), Inputer nvarchar(50), Feedback ntext, ConfirmTime datetime,
+ ConfirmCaller nvarchar(50), ConfirmScore int, ConfirmFeedback ntext, Remark ntext)
+CREATE TABLE PE_Dictionary (FieldID int IDENTITY(1,1) PRIMARY KEY, TableName nvarchar(50), FieldName nvarchar(50), Title nvarchar(50), FieldValue ntext)
+INSERT INTO PE_Dictionary (TableName, FieldName, Title, FieldValue) VALUES (N'PE_Client', N'Area', N'区域', N'')
+INSERT INTO PE_Dictionary (TableName, FieldName, Title, FieldValue) VALUES (N'PE_Client', N'ClientField', N'行业', N'')
+INSERT INTO PE_Dictionary (TableName, FieldName, Title, FieldValue) VALUES (N'PE_Client', N'ValueLevel', N'价值级别', N'')
+
+-- Producer
+CREATE TABLE PE_Producer (ProducerID int PRIMARY KEY, ProducerName nvarchar(100), ProducerShortName nvarchar(50), ProducerType tinyint, Address nvarchar(255), Phone nvarchar(50),
+ Fax nvarchar(50), Homepage nvarchar(255), Email nvarchar(100), ProducerIntro ntext, ProducerPhoto nvarchar(255), Passed bit, OnTop bit, IsElite bit, Hits int)
+CREATE TABLE PE_Trademark (TrademarkID int IDENTITY(1,1) PRIMARY KEY, TrademarkType tinyint, ProducerID int, TrademarkName nvarchar(50), TrademarkPhoto nvarchar(255),
+ TrademarkIntro ntext, Passed bit, onTop bit, IsElite bit, Hits int)
+
+-- Bank
+CREATE TABLE PE_Bank (BankID int PRIMARY KEY, BankShortName nvarchar(20), BankName nvarchar(50), Accounts nvarchar(50), CardNum nvarchar(50), HolderName nvarchar(50), BankIntro ntext,
+ BankPic nvarchar(255), OrderID int, IsDefault bit, IsDisabled bit)
+CREATE TABLE PE_PayPlatForm (PayPlatformID int PRIMARY KEY, PayPlatformName nvarchar(50), AccountsID nvarchar(50), MD5 nvarchar(100), Rate float, OrderID int, IsDisabled bit,
+ IsDefault bit)
+INSERT INTO PE_PayPlatForm (PayPlatformID, PayPlatformName, OrderID, IsDisabled, IsDefault) VALUES (8, N'支付宝', 8, 1, 0)
+INSERT INTO PE_PayPlatForm (PayPlatformID, PayPlatformName, OrderID, IsDisabled, IsDefault) VALUES (13, N'财付通', 13, 1, 0)
+
+-- Survey
+CREATE TABLE PE_Survey (SurveyID int PRIMARY KEY, SurveyName nvarchar(255), Description ntext, FileName nvarchar(100), CreateDate datetime, EndTime datetime, IsOpen bit,
+ NeedLogin bit, PresentPoint int, LockIPType int, LockUrl nvarchar(255), QuestionField ntext)
+CREATE TABLE PE_SurveyVote (SurveyId int, QuestionId int, OptionId int, VoteAmount int)

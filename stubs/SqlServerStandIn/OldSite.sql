@@ -189,3 +189,94 @@ CREATE TABLE PE_CopyFrom (ID int PRIMARY KEY, SourceName nvarchar(50), Photo nva
  LastUseTime datetime)
 INSERT INTO PE_CopyFrom VALUES (1, N'新华社', N'UploadFiles/CopyFromPic/xh.gif', N'通讯社', N'北京', N'010-1234', 1, 0, 1, '2008-02-01 00:00:00')
 INSERT INTO PE_CopyFrom VALUES (2, N'O''Times', NULL, NULL, NULL, NULL, 0, 1, 0, NULL)
+
+-- Crm
+CREATE TABLE PE_Client (ClientID int PRIMARY KEY, ParentID int, ClientNum nvarchar(50), ClientType int, ClientName nvarchar(100), ShortedForm nvarchar(50), Area int, ClientField int,
+ ValueLevel int, CreditLevel int, Importance int, ConnectionLevel int, GroupID int, SourceType int, PhaseType int, Remark ntext, VisitTimes int, ServiceTimes int,
+ ComplainTimes int, LastVisitTime datetime, LastServiceTime datetime, LastComplainTime datetime, CreateTime datetime, UpdateTime datetime, Owner nvarchar(50), Balance money)
+INSERT INTO PE_Client VALUES (1, 0, N'C001', 0, N'深圳''科技公司', N'深科', 1, 2, 3, 4, 5, 1, 1, 1, 1, N'重要&amp;客户', 3, 2, 1, '2008-03-01 00:00:00', NULL, '2008-03-05 00:00:00',
+ '2007-01-01 00:00:00', '2008-03-05 00:00:00', N'admin', 1234.56)
+INSERT INTO PE_Client VALUES (2, 1, N'C002', 1, N'张先生', NULL, 0, 0, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, NULL, NULL, NULL, '2007-02-01 00:00:00', '2007-02-01 00:00:00', NULL, 0)
+
+CREATE TABLE PE_Contacter (ContacterID int PRIMARY KEY, ClientID int, ParentID int, UserType tinyint, TrueName nvarchar(50), Sex smallint, Title nvarchar(50), Company nvarchar(100),
+ Department nvarchar(50), Position nvarchar(50), Operation nvarchar(50), CompanyAddress nvarchar(255), Email nvarchar(100), Homepage nvarchar(255), QQ nvarchar(20), ICQ nvarchar(20),
+ MSN nvarchar(100), Yahoo nvarchar(100), UC nvarchar(20), Aim nvarchar(50), OfficePhone nvarchar(50), PHS nvarchar(50), Fax nvarchar(50), NativePlace nvarchar(50), Nation nvarchar(50),
+ Birthday datetime, IDCard nvarchar(50), Marriage tinyint, Family ntext, Income int, Education int, GraduateFrom nvarchar(100), InterestsOfLife nvarchar(255),
+ InterestsOfCulture nvarchar(255), InterestsOfAmusement nvarchar(255), InterestsOfSport nvarchar(255), InterestsOfOther nvarchar(255), CreateTime datetime, UpdateTime datetime,
+ Owner nvarchar(50), ZipCode nvarchar(10), HomePhone nvarchar(50), Mobile nvarchar(50))
+INSERT INTO PE_Contacter VALUES (1, 1, 0, 1, N'王五', 1, N'经理', N'深圳''科技公司', N'销售部', N'经理', N'销售', N'深圳南山', N'ww@example.com', NULL, N'12345', NULL,
+ NULL, NULL, NULL, NULL, N'0755-1234', NULL, NULL, N'广东', N'汉', '1970-05-06 00:00:00', N'440300', 2, N'三口&amp;之家', 3, 4, N'深大', N'读书', NULL,
+ NULL, NULL, NULL, '2007-01-01 00:00:00', '2008-01-01 00:00:00', N'admin', N'518000', N'0755-5678', N'13800000001')
+INSERT INTO PE_Contacter VALUES (2, 2, 1, 0, N'O''Neil', 0, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL,
+ NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, 0, NULL, 0, 0, NULL, NULL, NULL,
+ NULL, NULL, NULL, NULL, NULL, NULL, N'100000', NULL, NULL)
+
+CREATE TABLE PE_Company (CompanyID int PRIMARY KEY, ClientID int, CompanyName nvarchar(100), Country nvarchar(50), Province nvarchar(50), City nvarchar(50), Address nvarchar(255),
+ ZipCode nvarchar(10), Phone nvarchar(50), Fax nvarchar(50), Homepage nvarchar(255), BankOfDeposit nvarchar(100), BankAccount nvarchar(50), TaxNum nvarchar(50), StatusInField int,
+ CompanySize int, BusinessScope nvarchar(255), AnnualSales nvarchar(50), ManagementForms int, RegisteredCapital nvarchar(50), CompanyIntro ntext, CompamyPic nvarchar(255))
+INSERT INTO PE_Company VALUES (1, 1, N'深圳''科技公司', N'中国', N'广东', N'深圳', N'南山区', N'518000', N'0755-1', N'0755-2', N'http://sz.example.com', N'工行', N'6222', N'T01', 1,
+ 2, N'软件', N'100万', 1, N'50万', N'简介&amp;说明', N'company.gif')
+INSERT INTO PE_Company VALUES (2, 2, N'个人', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, 0, NULL, NULL, NULL)
+
+CREATE TABLE PE_ComplainItem (ItemID int PRIMARY KEY, ClientID int, ContacterID int, ComplainType int, ComplainMode int, Title nvarchar(255), Content ntext, FirstReceiver nvarchar(50),
+ DateAndTime datetime, MagnitudeOfExigence int, Process ntext, Processor nvarchar(50), Result nvarchar(255), EndTime datetime, Feedback ntext, ConfirmTime datetime,
+ ConfirmCaller nvarchar(50), ConfirmScore int, ConfirmFeedback nvarchar(255), Status int, CurrentOwner nvarchar(50), Remark ntext)
+INSERT INTO PE_ComplainItem VALUES (1, 1, 1, 1, 2, N'产品''质量', N'&lt;b&gt;投诉&lt;/b&gt;', N'客服', '2008-04-01 00:00:00', 3, N'处理中', N'admin', N'已解决', '2008-04-05 00:00:00',
+ N'满意', '2008-04-06 00:00:00', N'王五', 5, N'好', 2, N'admin', NULL)
+INSERT INTO PE_ComplainItem VALUES (2, 2, 2, 0, 0, N'服务', NULL, NULL, '2008-05-01 00:00:00', 1, NULL, NULL, NULL, '2008-05-02 00:00:00', NULL, NULL, NULL, 0, NULL, 0, NULL, N'备注')
+
+CREATE TABLE PE_ServiceItem (ItemID int PRIMARY KEY, ClientID int, ContacterID int, OrderFormID int, ServiceTime datetime, ServiceType nvarchar(50), ServiceMode nvarchar(50),
+ ServiceTitle nvarchar(255), ServiceContent ntext, ServiceResult int, TakeTime int, Processor nvarchar(50), Inputer nvarchar(50), Feedback ntext, ConfirmTime datetime,
+ ConfirmCaller nvarchar(50), ConfirmScore int, ConfirmFeedback ntext, Remark ntext)
+INSERT INTO PE_ServiceItem VALUES (1, 1, 1, 1, '2008-06-01 00:00:00', N'上门', N'电话', N'安装''服务', N'安装软件', 1, 60, N'admin', N'admin', N'满意&amp;好', NULL, NULL, 5, NULL, NULL)
+INSERT INTO PE_ServiceItem VALUES (2, 2, 2, 0, NULL, NULL, NULL, N'咨询', NULL, 0, 0, NULL, NULL, NULL, '2008-06-03 00:00:00', N'张', 3, N'一般', N'无')
+
+CREATE TABLE PE_Dictionary (FieldID int PRIMARY KEY, TableName nvarchar(50), FieldName nvarchar(50), FieldValue ntext)
+INSERT INTO PE_Dictionary VALUES (1, N'PE_Client', N'Area', N'华南$$$华北$$$华东')
+INSERT INTO PE_Dictionary VALUES (2, N'PE_Client', N'ClientField', N'IT$$$O''Reilly&amp;Co')
+
+-- Producer
+CREATE TABLE PE_Producer (ProducerID int PRIMARY KEY, ProducerName nvarchar(100), ProducerShortName nvarchar(50), ProducerType tinyint, Address nvarchar(255), Phone nvarchar(50),
+ Fax nvarchar(50), Homepage nvarchar(255), Email nvarchar(100), ProducerIntro ntext, ProducerPhoto nvarchar(255), Passed bit, onTop bit, IsElite bit, Hits int)
+INSERT INTO PE_Producer VALUES (1, N'华为''技术', N'华为', 1, N'深圳龙岗', N'0755-1', NULL, N'http://hw.example.com', N'hw@example.com', N'通信&amp;设备', N'hw.gif', 1, 1, 0, 10)
+INSERT INTO PE_Producer VALUES (2, N'联想', NULL, 2, NULL, NULL, NULL, NULL, NULL, NULL, NULL, 0, 0, 1, 0)
+
+CREATE TABLE PE_Trademark (TrademarkID int PRIMARY KEY, TrademarkType tinyint, ProducerID int, TrademarkName nvarchar(50), TrademarkPhoto nvarchar(255), TrademarkIntro ntext,
+ Passed bit, onTop bit, IsElite bit, Hits int)
+INSERT INTO PE_Trademark VALUES (1, 1, 1, N'荣耀', N'ry.gif', N'手机''品牌', 1, 0, 1, 5)
+INSERT INTO PE_Trademark VALUES (2, 2, 2, N'ThinkPad', NULL, NULL, 0, 1, 0, 0)
+
+-- Bank
+CREATE TABLE PE_Bank (BankID int PRIMARY KEY, BankShortName nvarchar(20), BankName nvarchar(50), Accounts nvarchar(50), CardNum nvarchar(50), HolderName nvarchar(50), BankIntro ntext,
+ BankPic nvarchar(255), OrderID int, IsDefault bit, IsDisabled bit)
+INSERT INTO PE_Bank VALUES (1, N'工行', N'中国工商银行', N'6222-01', N'6222 0000', N'张三', N'工行&说明', N'icbc.gif', 1, 1, 0)
+INSERT INTO PE_Bank VALUES (2, N'O''Bank', N'招商银行', NULL, NULL, NULL, NULL, NULL, 2, 0, 1)
+
+CREATE TABLE PE_PayPlatform (PlatformID int PRIMARY KEY, AccountsID nvarchar(50), MD5Key nvarchar(100), Rate float, IsDisabled bit, OrderID int, IsDefault bit)
+INSERT INTO PE_PayPlatform VALUES (8, N'alipay001', N'md5''key', 2.5, 0, 1, 1)
+INSERT INTO PE_PayPlatform VALUES (13, N'ten001', NULL, 0, 1, 2, 0)
+
+-- Survey
+CREATE TABLE PE_Survey (SurveyID int PRIMARY KEY, Survey nvarchar(255), Description ntext, FileName nvarchar(100), CreateDate datetime, EndTime datetime, IsOpen bit, NeedLogin bit,
+ PresentPoint int, LockIPType int, LockUrl nvarchar(255))
+INSERT INTO PE_Survey VALUES (1, N'网站''满意度', N'调查&amp;说明', N'Survey1.html', '2008-01-01 00:00:00', '2009-01-01 00:00:00', 1, 0, 5, 0, NULL)
+INSERT INTO PE_Survey VALUES (2, N'已关闭调查', NULL, NULL, '2007-01-01 00:00:00', '2007-06-01 00:00:00', 0, 1, 0, 1, N'http://example.com')
+
+CREATE TABLE PE_SurveyQuestion (QuestionID int PRIMARY KEY, SurveyID int, QuestionContent nvarchar(255), QuestionType tinyint, InputType tinyint, NotEmpty int, DataRight int,
+ ContentLength int)
+INSERT INTO PE_SurveyQuestion VALUES (1, 1, N'您的姓名', 0, 1, 1, 0, 50)
+INSERT INTO PE_SurveyQuestion VALUES (2, 1, N'您的''评价', 1, 0, 0, 0, 0)
+INSERT INTO PE_SurveyQuestion VALUES (3, 1, N'喜欢的栏目', 2, 2, 0, 0, 0)
+INSERT INTO PE_SurveyQuestion VALUES (4, 2, N'旧问题', 3, 1, 1, 0, 0)
+
+CREATE TABLE PE_SurveyAnswer (AnswerID int PRIMARY KEY, QuestionID int, AnswerContent nvarchar(255), VoteAmount int)
+INSERT INTO PE_SurveyAnswer VALUES (11, 2, N'满意', 10)
+INSERT INTO PE_SurveyAnswer VALUES (12, 2, N'不''满意', 3)
+INSERT INTO PE_SurveyAnswer VALUES (21, 3, N'新闻', 7)
+INSERT INTO PE_SurveyAnswer VALUES (22, 3, N'下载', 5)
+INSERT INTO PE_SurveyAnswer VALUES (23, 3, N'图片', 0)
+INSERT INTO PE_SurveyAnswer VALUES (41, 4, N'是', 1)
+
+CREATE TABLE PE_SurveyRecord1 (RecordID int PRIMARY KEY, UserName nvarchar(50), IP nvarchar(50), SubmitTime datetime, Q1 nvarchar(255), Q2 nvarchar(255), Q3 ntext)
+INSERT INTO PE_SurveyRecord1 VALUES (1, N'王五', N'127.0.0.1', '2008-02-01 10:00:00', N'王''五', N'11', N'21,23$$其他''说明')
+INSERT INTO PE_SurveyRecord1 VALUES (2, NULL, N'10.0.0.3', '2008-02-02 10:00:00', NULL, N'12', N'22')
