@@ -61,11 +61,12 @@ namespace UpgradeDatabase
             m_ProductIdTable = AppDomain.CurrentDomain.GetData("ProductIdTable_Key") as DataTable;
 
             this.Relation.Add(new Relation("CardType", FieldType.Int32));
-            // GetTableName sets m_ProductType and m_ProductName, and GetNewProductID reads them.
+            // GetTableName sets m_ProductType and m_ProductName, and GetNewProductID and the
+            // ProductName relation read them.
             // So for each record, TableName has to be converted before ProductID.
             this.Relation.Add(new Relation("TableName", FieldType.String, new ConvertField(GetTableName)));
             this.Relation.Add(new Relation("ProductID", FieldType.Int32, new ConvertField(GetNewProductID)));
-            this.Relation.Add(new Relation("ProductName", m_ProductName));
+            this.Relation.Add(new Relation("ProductName", FieldType.String, delegate (NullableDataReader rdr) { return m_ProductName; }));
             this.Relation.Add(new Relation("CardNum", FieldType.String));
             this.Relation.Add(new Relation("Password", FieldType.String));
             this.Relation.Add(new Relation("AgentName", FieldType.String));

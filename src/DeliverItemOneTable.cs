@@ -30,8 +30,8 @@ namespace UpgradeDatabase
 
         protected override string CountCommandText
         {
-            // The count comes from PE_Courier, which holds one row per distinct name.
-            get { return "SELECT COUNT(*) FROM PE_Courier"; }
+            // The count runs on the source, like the select: one row per distinct name.
+            get { return "SELECT COUNT(DISTINCT(ExpressCompany)) FROM PE_DeliverItem WHERE ExpressCompany IS NOT NULL"; }
         }
 
         protected override void InsertRecord(DbCommand cmdTarget, NullableDataReader rdrSource)

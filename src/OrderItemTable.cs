@@ -27,7 +27,7 @@ namespace UpgradeDatabase
         int productType;
         int productKind;
         string unit = "";
-         int weight = 0;
+         double weight = 0;
         string productName="";
         public override bool Upgrade()
         {
@@ -129,7 +129,7 @@ namespace UpgradeDatabase
                      productType = CLng(rdrProduct[0]);
                      productKind = CLng(rdrProduct[1]);
                      unit = Convert.ToString(rdrProduct[2]);
-                     weight = OrderItemTable.CLng(rdrProduct[3]);
+                     weight = Convert.IsDBNull(rdrProduct[3]) ? 0 : Convert.ToDouble(rdrProduct[3]);
                      productName = Convert.ToString(rdrProduct[4]);
                  }
                  else

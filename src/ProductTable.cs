@@ -23,7 +23,7 @@ namespace UpgradeDatabase
         private DataTable m_ProductRelationPresent;
 
         private bool m_IncludeTax;
-        private int m_TaxRate;
+        private double m_TaxRate;
 
         public override string NewTableName
         {
@@ -104,7 +104,7 @@ namespace UpgradeDatabase
                         m_IncludeTax = Convert.IsDBNull(rdr["IncludeTax"])
                                         ? false
                                         : Convert.ToBoolean(rdr["IncludeTax"]);
-                        m_TaxRate = CLng(rdr["TaxRate"]);
+                        m_TaxRate = Convert.IsDBNull(rdr["TaxRate"]) ? 0 : Convert.ToDouble(rdr["TaxRate"]);
                     }
                 }
             }
@@ -151,7 +151,7 @@ namespace UpgradeDatabase
             cmdTarget.CommandText = "INSERT INTO [PE_CommonModel]([GeneralId],[NodeId],[ModelId],[ItemId],[TableName],[Title],[Inputer],[Hits],[DayHits],[WeekHits],[MonthHits],[LinkType] " +
                           ",[UpdateTime],[InputTime],[CreateTime],[TemplateFile],[Status],[EliteLevel],[Priority],[CommentAudited],[CommentUnAudited]) " +
                           "VALUES (" + m_MaxGeneralId+ "," +
-                          rdrSource.GetInt32("ClassID") + ","+ m_ModelId + "," +
+                          (rdrSource.GetInt32("ClassID") == -1 ? rdrSource.GetInt32("ChannelID") + (int)AppDomain.CurrentDomain.GetData("ClassMaxId") : rdrSource.GetInt32("ClassID")) + ","+ m_ModelId + "," +
                           rdrSource.GetInt32("ProductID") +
                           ",'"+ m_TableName + "'," +
                           rdrSource.GetInsertString("ProductName") + " ," +

@@ -129,3 +129,43 @@ INSERT INTO PE_PayPlatForm (PayPlatformID, PayPlatformName, OrderID, IsDisabled,
 CREATE TABLE PE_Survey (SurveyID int PRIMARY KEY, SurveyName nvarchar(255), Description ntext, FileName nvarchar(100), CreateDate datetime, EndTime datetime, IsOpen bit,
  NeedLogin bit, PresentPoint int, LockIPType int, LockUrl nvarchar(255), QuestionField ntext)
 CREATE TABLE PE_SurveyVote (SurveyId int, QuestionId int, OptionId int, VoteAmount int)
+
+-- Shop
+CREATE TABLE PE_DeliverCharge (ID int PRIMARY KEY, TypeID int, AreaType int, arrArea ntext, ChargeMin money, ChargeMax money, ChargePerUnit money)
+CREATE TABLE PE_Courier (CourierId int IDENTITY(1,1) PRIMARY KEY, ShortName nvarchar(50), FullName nvarchar(100), QueryUrl nvarchar(255))
+CREATE TABLE PE_DeliverItem (ItemID int PRIMARY KEY, UserName nvarchar(50), OrderID int, DeliverDate datetime, DeliverDirection int, DeliverType int, CourierId int DEFAULT 0,
+ ExpressNumber nvarchar(50), HandlerName nvarchar(50), Inputer nvarchar(50), Remark ntext, Received bit)
+CREATE TABLE PE_DeliverType (TypeID int PRIMARY KEY, TypeName nvarchar(50), Intro ntext, ChargeType int, IsDefault bit, IsDisabled bit, OrderID int, ReleaseType int, MinMoney1 money,
+ ReleaseCharge money, Minmoney2 money, MaxCharge money, MinMoney3 money, Charge_Min money, Charge_Max money, Charge_Percent smallint, IncludeTax int, TaxRate float)
+CREATE TABLE PE_InvoiceItem (InvoiceID int IDENTITY(1,1) PRIMARY KEY, ClientID int, UserName nvarchar(50), OrderID int, InvoiceType int, InvoiceNum nvarchar(50),
+ InvoiceTitle nvarchar(100), InvoiceContent ntext, InvoiceDate datetime, TotalMoney money, Drawer nvarchar(50), Inputer nvarchar(50), InputTime datetime, Memo ntext)
+CREATE TABLE PE_PaymentType (TypeID int PRIMARY KEY, TypeName nvarchar(50), Intro ntext, Discount float, OrderID int, IsDefault bit, IsDisabled bit, Category int)
+CREATE TABLE PE_Present (PresentID int PRIMARY KEY, PresentName nvarchar(255), Unit nvarchar(10), PresentPic nvarchar(255), ServiceTermUnit int, ServiceTerm int, Price money,
+ Price_Market money, ProductCharacter int, Weight float, DownloadUrl nvarchar(255), Remark ntext, Stocks float, PresentNum nvarchar(50), AlarmNum int)
+CREATE TABLE PE_CommonProduct (ProductID int PRIMARY KEY, TableName nvarchar(50), ProductName nvarchar(255), ProductType int, Unit nvarchar(10), ProductPic nvarchar(255), ServiceTermUnit int,
+ ServiceTerm int, Price money, Price_Market money, Price_Member money, Price_Agent money, EnableWholesale bit, Price_Wholesale1 money, Price_Wholesale2 money,
+ Price_Wholesale3 money, Number_Wholesale1 int, Number_Wholesale2 int, Number_Wholesale3 int, PresentId nvarchar(255), PresentNumber int, PresentPoint int,
+ PresentExp int, PresentMoney money, StocksProject int, SalePromotionType int, MinNumber int, Discount float, IncludeTax int, TaxRate float, Properties ntext,
+ Weight float, LimitNum int, EnableSale bit, EnableSingleSell bit, ProductKind int, DependentProducts nvarchar(255), DownloadUrl nvarchar(255), Remark ntext,
+ ProductCharacter int, Stocks float, OrderNum float, AlarmNum int, BuyTimes int, ProductNum nvarchar(50), BarCode nvarchar(50), ProducerName nvarchar(100),
+ TrademarkName nvarchar(50), ProductIntro ntext, ProductExplain ntext, ProductThumb nvarchar(255), IsHot bit, Stars int, Keyword nvarchar(255))
+CREATE TABLE PE_OrderItem (ItemID int PRIMARY KEY, OrderID int, TableName nvarchar(50), Property nvarchar(255), SaleType int, Price_Market money, Price money, TruePrice money,
+ Amount int, SubTotal money, BeginDate datetime, ServiceTerm int, ServiceTermUnit int, Remark ntext, PresentMoney money, PresentPoint int, PresentExp int, ProductID int,
+ ProductCharacter int, Unit nvarchar(10), Weight nvarchar(50), ProductName nvarchar(255))
+CREATE TABLE PE_PresentProject (ProjectID int IDENTITY(1,1) PRIMARY KEY, ProjectName nvarchar(50), BeginDate datetime, EndDate datetime, MinMoney money, MaxMoney money,
+ PresentContent nvarchar(50), Price money, PresentID nvarchar(255), Cash money, PresentExp int, PresentPoint int, Disabled bit)
+CREATE TABLE PE_ShoppingCarts (CartItemID int IDENTITY(1,1) PRIMARY KEY, UserName nvarchar(50), CartID nvarchar(50), UpdateTime datetime, Quantity int, IsPresent bit,
+ TableName nvarchar(50), ProductID int, Property nvarchar(255))
+CREATE TABLE PE_Orders (OrderID int PRIMARY KEY, OrderNum nvarchar(50), UserName nvarchar(50), ClientID int, AgentName nvarchar(50), ContacterName nvarchar(50), Address nvarchar(255),
+ ZipCode nvarchar(10), Mobile nvarchar(50), Phone nvarchar(50), Email nvarchar(100), PaymentType int, DeliverType int, MoneyTotal money, MoneyGoods money, MoneyReceipt money,
+ Status int, InputTime datetime, Remark ntext)
+CREATE TABLE PE_TransferLog (ID int PRIMARY KEY, OrderID int, OwnerUserName nvarchar(50), TargetUserName nvarchar(50), TransferTime datetime, Poundage money, Inputer nvarchar(50),
+ Remark ntext)
+CREATE TABLE PE_Cards (CardID int IDENTITY(1,1) PRIMARY KEY, CardType int, TableName nvarchar(50), ProductID int, ProductName nvarchar(255), CardNum nvarchar(50), Password nvarchar(50),
+ AgentName nvarchar(50), Money money, ValidNum int, ValidUnit int, EndDate datetime, UserName nvarchar(50), UseTime datetime, CreateTime datetime, OrderItemID int)
+CREATE TABLE PE_BankrollItem (ItemID int PRIMARY KEY, UserName nvarchar(50), ClientID int, DateAndTime datetime, Money money, MoneyType int, CurrencyType int, EBankID int,
+ Bank nvarchar(50), IncomePayout int, OrderID int, PaymentID int, Remark ntext, LogTime datetime, Inputer nvarchar(50), IP nvarchar(50))
+CREATE TABLE PE_Address (AddressID int PRIMARY KEY, UserName nvarchar(50), ConsigneeName nvarchar(50), HomePhone nvarchar(50), Mobile nvarchar(50), Country nvarchar(50),
+ Province nvarchar(50), City nvarchar(50), Address nvarchar(255), ZipCode nvarchar(10), IsDefault bit)
+CREATE TABLE PE_PaymentLog (PaymentLogID int PRIMARY KEY, UserName nvarchar(50), OrderID int, PaymentNum nvarchar(50), PlatformID int, MoneyPay money, MoneyTrue money,
+ PayTime datetime, SuccessTime datetime, Status int, PlatformInfo ntext, Remark ntext)

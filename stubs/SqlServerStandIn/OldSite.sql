@@ -280,3 +280,91 @@ INSERT INTO PE_SurveyAnswer VALUES (41, 4, N'是', 1)
 CREATE TABLE PE_SurveyRecord1 (RecordID int PRIMARY KEY, UserName nvarchar(50), IP nvarchar(50), SubmitTime datetime, Q1 nvarchar(255), Q2 nvarchar(255), Q3 ntext)
 INSERT INTO PE_SurveyRecord1 VALUES (1, N'王五', N'127.0.0.1', '2008-02-01 10:00:00', N'王''五', N'11', N'21,23$$其他''说明')
 INSERT INTO PE_SurveyRecord1 VALUES (2, NULL, N'10.0.0.3', '2008-02-02 10:00:00', NULL, N'12', N'22')
+
+-- Shop
+CREATE TABLE PE_DeliverCharge (ID int PRIMARY KEY, TypeID int, AreaType int, arrArea ntext, Charge_Min money, Charge_Max money, ChargePerUnit money)
+INSERT INTO PE_DeliverCharge VALUES (1, 1, 0, N'广东,广西', 10, 50, 2.5)
+INSERT INTO PE_DeliverCharge VALUES (2, 2, 1, NULL, 0, 0, 0)
+
+CREATE TABLE PE_DeliverItem (ItemID int PRIMARY KEY, UserName nvarchar(50), OrderFormID int, DeliverDate datetime, DeliverDirection int, DeliverType int, ExpressCompany nvarchar(50),
+ ExpressNumber nvarchar(50), HandlerName nvarchar(50), Inputer nvarchar(50), Remark ntext, Received bit)
+INSERT INTO PE_DeliverItem VALUES (1, N'王五', 1, '2008-11-02 10:00:00', 1, 1, N'顺丰快递', N'SF001', N'admin', N'admin', NULL, 1)
+INSERT INTO PE_DeliverItem VALUES (2, N'王五', 2, '2008-11-03 10:00:00', 1, 1, N'O''Express', N'OE002', NULL, N'admin', N'备注', 0)
+INSERT INTO PE_DeliverItem VALUES (3, N'O''Neil', 2, '2008-11-04 10:00:00', 2, 0, NULL, NULL, NULL, NULL, NULL, 0)
+
+CREATE TABLE PE_DeliverType (TypeID int PRIMARY KEY, TypeName nvarchar(50), Intro ntext, ChargeType int, IsDefault bit, IsDisabled bit, OrderID int, ReleaseType int, MinMoney1 money,
+ ReleaseCharge money, Minmoney2 money, MaxCharge money, MinMoney3 money, Charge_Min money, Charge_Max money, Charge_Percent smallint)
+INSERT INTO PE_DeliverType VALUES (1, N'快递', N'快递&送货', 1, 1, 0, 1, 0, 100, 10, 200, 50, 300, 5, 20, 10)
+INSERT INTO PE_DeliverType VALUES (2, N'O''平邮', NULL, 0, 0, 1, 2, 1, 0, 0, 0, 0, 0, 0, 0, 0)
+
+CREATE TABLE PE_InvoiceItem (InvoiceID int PRIMARY KEY, ClientID int, UserName nvarchar(50), OrderFormID int, InvoiceType int, InvoiceNum nvarchar(50), InvoiceTitle nvarchar(100),
+ InvoiceContent ntext, InvoiceDate datetime, TotalMoney money, Drawer nvarchar(50), Inputer nvarchar(50), InputTime datetime)
+INSERT INTO PE_InvoiceItem VALUES (1, 1, N'王五', 1, 1, N'INV001', N'深圳''科技公司', N'办公&amp;用品', '2008-11-05 00:00:00', 2999.5, N'财务', N'admin', '2008-11-05 10:00:00')
+INSERT INTO PE_InvoiceItem VALUES (2, 0, NULL, 2, 0, NULL, NULL, NULL, '2008-11-06 00:00:00', 0, NULL, NULL, '2008-11-06 10:00:00')
+
+CREATE TABLE PE_PaymentType (TypeID int PRIMARY KEY, TypeName nvarchar(50), Intro ntext, Discount float, OrderID int, IsDefault bit, IsDisabled bit)
+INSERT INTO PE_PaymentType VALUES (1, N'银行汇款', N'汇款', 0, 1, 1, 0)
+INSERT INTO PE_PaymentType VALUES (2, N'在线支付', NULL, 0.95, 2, 0, 0)
+
+CREATE TABLE PE_Product (ProductID int PRIMARY KEY, ChannelID int, ClassID int, ProductName nvarchar(255), Inputer nvarchar(50), Hits int, UpdateTime datetime, CreateTime datetime,
+ EnableSale bit, IsElite bit, OnTop bit, CommentCount int, ProductType int, Unit nvarchar(10), ProductThumb nvarchar(255), ServiceTerm int, Price money, Price_Market money,
+ Price_Member money, Price_Agent money, EnableWholesale bit, Price_Wholesale1 money, Price_Wholesale2 money, Price_Wholesale3 money, Number_Wholesale1 int,
+ Number_Wholesale2 int, Number_Wholesale3 int, PresentId nvarchar(255), PresentNumber int, PresentPoint int, PresentExp int, PresentMoney money, SalePromotionType int,
+ MinNumber int, Discount float, Weight float, EnableSingleSell bit, DependentProducts nvarchar(255), DownloadUrl nvarchar(255), Remark ntext, ProductKind int, Stocks float,
+ OrderNum float, AlarmNum int, BuyTimes int, ProductNum nvarchar(50), BarCode nvarchar(50), ProducerName nvarchar(100), TrademarkName nvarchar(50), ProductIntro ntext,
+ ProductExplain ntext, IsHot bit, Stars int, Keyword nvarchar(255), ProductModel nvarchar(50), ProductStandard nvarchar(50), UploadFiles ntext, SkinID int, TemplateID int)
+INSERT INTO PE_Product VALUES (1, 1, 6, N'华为''手机', N'admin', 20, '2008-10-01 10:00:00', '2008-09-01 10:00:00', 1, 1, 0, 2, 1, N'部', N'phone.jpg', 12, 1999, 2499,
+ 1899, 1799, 1, 1700, 1600, 1500, 10, 50, 100, N'3', 1, 10, 5, 0, 1, 1, 0.9, 1.5, 1, NULL, NULL, N'&lt;b&gt;热卖&lt;/b&gt;', 1, 100,
+ 5, 10, 3, N'P001', N'690123', N'华为''技术', N'荣耀', N'智能手机', N'说明&amp;书', 1, 5, N'|手机|', N'H1', N'标准版', N'a.jpg', 0, 0)
+INSERT INTO PE_Product VALUES (2, 1, -1, N'手机壳', N'editor', 0, '2008-10-02 10:00:00', '2008-09-02 10:00:00', 1, 0, 1, 0, 2, N'个', NULL, 0, 19.9, 29.9,
+ 19.9, 19.9, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, 0, 0, 1, 1, 0.05, 0, N'1', NULL, NULL, 2, 50,
+ 0, 5, 0, N'P002', NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, NULL, NULL, 0, 0)
+INSERT INTO PE_Product VALUES (3, 1, 6, N'赠品耳机', N'admin', 0, '2008-10-03 10:00:00', '2008-09-03 10:00:00', 1, 0, 0, 0, 4, N'副', N'ear.jpg', 0, 0, 99,
+ 0, 0, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, 0, 0, 1, 1, 0.2, 0, NULL, NULL, N'赠品', 1, 30,
+ 0, 5, 0, N'G001', NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, NULL, NULL, 0, 0)
+
+CREATE TABLE PE_OrderFormItem (ItemID int PRIMARY KEY, OrderFormID int, ProductID int, SaleType int, Price_Original money, Price money, TruePrice money, Amount int, SubTotal money,
+ BeginDate datetime, ServiceTerm int, Remark ntext, PresentMoney money, PresentPoint int, PresentExp int)
+INSERT INTO PE_OrderFormItem VALUES (1, 1, 1, 1, 2499, 1999, 1999, 1, 1999, '2008-11-01 10:00:00', 12, N'&lt;i&gt;尽快&lt;/i&gt;', 0, 10, 5)
+INSERT INTO PE_OrderFormItem VALUES (2, 1, 3, 3, 99, 0, 0, 1, 0, '2008-11-01 10:00:00', 0, NULL, 0, 0, 0)
+INSERT INTO PE_OrderFormItem VALUES (3, 2, 2, 1, 29.9, 19.9, 19.9, 2, 39.8, '2008-11-02 10:00:00', 0, NULL, 0, 0, 0)
+
+CREATE TABLE PE_PresentProject (ProjectID int PRIMARY KEY, ProjectName nvarchar(50), BeginDate datetime, EndDate datetime, MinMoney money, MaxMoney money, PresentContent nvarchar(50),
+ Price money, PresentID nvarchar(255), Cash money, PresentExp int, PresentPoint int)
+INSERT INTO PE_PresentProject VALUES (1, N'满千送礼', '2008-10-01 00:00:00', '2008-12-31 00:00:00', 1000, 5000, N'1', 0, N'3', 0, 10, 100)
+INSERT INTO PE_PresentProject VALUES (2, N'O''Cash', '2008-11-01 00:00:00', '2008-11-30 00:00:00', 500, 1000, N'2', 0, N'', 50, 0, NULL)
+
+CREATE TABLE PE_ShoppingCarts (CartItemID int PRIMARY KEY, UserName nvarchar(50), CartID nvarchar(50), UpdateTime datetime, Quantity int, PresentID int, ProductID int)
+INSERT INTO PE_ShoppingCarts VALUES (1, N'王五', N'cart-1', '2008-11-07 10:00:00', 2, 0, 1)
+INSERT INTO PE_ShoppingCarts VALUES (2, N'O''Neil', N'cart-2', '2008-11-08 10:00:00', 1, 1, 3)
+
+CREATE TABLE PE_OrderForm (OrderFormID int PRIMARY KEY, OrderFormNum nvarchar(50), UserName nvarchar(50), ClientID int, AgentName nvarchar(50), ContacterName nvarchar(50),
+ Address nvarchar(255), ZipCode nvarchar(10), Mobile nvarchar(50), Phone nvarchar(50), Email nvarchar(100), PaymentType int, DeliverType int, MoneyTotal money, MoneyGoods money,
+ MoneyReceipt money, Status int, InputTime datetime, Remark ntext)
+INSERT INTO PE_OrderForm VALUES (1, N'DD20081101', N'王五', 1, NULL, N'王五', N'深圳南山', N'518000', N'13800000001', N'0755-5678', N'ww@example.com', 1, 1, 1999, 1999, 1999, 3,
+ '2008-11-01 10:00:00', N'尽快''发货')
+INSERT INTO PE_OrderForm VALUES (2, N'DD20081102', N'O''Neil', 2, N'代理', N'O''Neil', N'北京', N'100000', NULL, NULL, NULL, 2, 2, 39.8, 39.8, 0, 1, '2008-11-02 10:00:00', NULL)
+
+CREATE TABLE PE_TransferLog (ID int PRIMARY KEY, OrderFormID int, OwnerUserName nvarchar(50), TargetUserName nvarchar(50), TransferTime datetime, Poundage money, Inputer nvarchar(50),
+ Remark ntext)
+INSERT INTO PE_TransferLog VALUES (1, 1, N'王五', N'O''Neil', '2008-11-09 10:00:00', 5, N'admin', N'过户')
+INSERT INTO PE_TransferLog VALUES (2, 2, N'O''Neil', N'王五', '2008-11-10 10:00:00', 0, NULL, NULL)
+
+CREATE TABLE PE_Card (CardID int PRIMARY KEY, CardType int, ProductID int, CardNum nvarchar(50), Password nvarchar(50), AgentName nvarchar(50), Money money, ValidNum int,
+ ValidUnit int, EndDate datetime, UserName nvarchar(50), UseTime datetime, CreateTime datetime, OrderFormItemId int)
+INSERT INTO PE_Card VALUES (1, 1, 1, N'CARD001', N'pw''1', N'代理', 100, 30, 1, '2009-01-01 00:00:00', N'王五', '2008-11-11 10:00:00', '2008-11-01 10:00:00', 1)
+INSERT INTO PE_Card VALUES (2, 0, 0, N'CARD002', N'pw2', NULL, 50, 0, 0, '2009-02-01 00:00:00', NULL, NULL, '2008-11-02 10:00:00', 0)
+
+CREATE TABLE PE_BankrollItem (ItemID int PRIMARY KEY, UserName nvarchar(50), ClientID int, DateAndTime datetime, Money money, MoneyType int, CurrencyType int, eBankID int,
+ Bank nvarchar(50), IncomePayout int, OrderFormID int, PaymentID int, Remark ntext, LogTime datetime, Inputer nvarchar(50), IP nvarchar(50))
+INSERT INTO PE_BankrollItem VALUES (1, N'王五', 1, '2008-11-01 11:00:00', 1999, 3, 1, 8, N'支付宝', 1, 1, 1, N'订单支付', '2008-11-01 11:00:00', N'admin', N'127.0.0.1')
+INSERT INTO PE_BankrollItem VALUES (2, N'O''Neil', 2, '2008-11-02 11:00:00', -5.5, 1, 1, 0, NULL, 2, 0, 0, NULL, NULL, NULL, NULL)
+
+CREATE TABLE PE_City (ID int PRIMARY KEY, Country nvarchar(50), Province nvarchar(50), City nvarchar(50), PostCode nvarchar(10))
+INSERT INTO PE_City VALUES (1, N'中国', N'广东', N'深圳', N'518000')
+INSERT INTO PE_City VALUES (2, N'中国', N'北京', N'北京', N'100000')
+
+CREATE TABLE PE_Payment (PaymentID int PRIMARY KEY, UserName nvarchar(50), OrderFormID int, PaymentNum nvarchar(50), eBankID int, MoneyPay money, MoneyTrue money, PayTime datetime,
+ Status int, eBankInfo ntext, Remark ntext)
+INSERT INTO PE_Payment VALUES (1, N'王五', 1, N'PM001', 8, 1999, 1999, '2008-11-01 11:00:00', 3, N'支付宝''交易', N'成功')
+INSERT INTO PE_Payment VALUES (2, N'O''Neil', 2, N'PM002', 13, 39.8, 0, '2008-11-02 11:00:00', 1, NULL, NULL)

@@ -128,10 +128,15 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// A SELECT that feeds an INSERT, or follows UNION, belongs to the statement before it.
+        /// A SELECT that feeds an INSERT, or follows UNION, belongs to the statement before it;
+        /// so does the DROP of ALTER TABLE ... DROP COLUMN.
         /// </summary>
         private static bool ContinuesStatement(List<string> statement, string token, bool condition)
         {
+            if (Is(token, "DROP") && Is(statement[0], "ALTER"))
+            {
+                return true;
+            }
             if (!Is(token, "SELECT") || condition)
             {
                 return false;
