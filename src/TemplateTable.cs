@@ -351,7 +351,7 @@ namespace UpgradeDatabase
                         {
                             m_LabelConverter.Template = (String)rows[0]["TemplateContent"];
                             m_LabelConverter.ModuleType = rdrSource.GetInt32("ModuleType");
-                            m_LabelConverter.TemplateType = 2;
+                            m_LabelConverter.TemplateType = 3;
                             m_LabelConverter.ChannelId = rdrSource.GetInt32("ChannelID");
                             m_LabelConverter.SkinId = skinId;
                             m_LabelConverter.Convert();
@@ -442,9 +442,9 @@ namespace UpgradeDatabase
         /// <param name="content">内容</param>
         private void WriterFile(String fileName, String content)
         {
-            // Resolved under "website/Template/" in the application base directory; the caller's
+            // Resolved under "Website/Template/" in the application base directory; the caller's
             // name already starts with the project folder, e.g. "Proj" + "/首页模板/Main_Skin_3.html".
-            String pathName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "website/Template/" + fileName);
+            String pathName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Website/Template/" + fileName);
             FileInfo thisFileInfo = new FileInfo(pathName);
 
             if (!Directory.Exists(thisFileInfo.DirectoryName))
@@ -466,6 +466,11 @@ namespace UpgradeDatabase
                 thisWriter.Write(content);
             }
             catch { }
+            finally
+            {
+                // Closing releases the file, which stays locked while its stream is open.
+                if (thisWriter != null) thisWriter.Close();
+            }
         }
 
         /// <summary>
@@ -666,6 +671,7 @@ namespace UpgradeDatabase
                 {
                     String[] words = content.Split(new String[] { "{$$$}" }, 2, StringSplitOptions.None);
                     thisWriter.Write(words[0]);
+                    thisWriter.Close();
 
                     String pathName2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, rootPath + fileName2);
                     thisStream = new FileStream(pathName2, FileMode.Create, FileAccess.Write);
@@ -680,6 +686,11 @@ namespace UpgradeDatabase
                 }
             }
             catch { }
+            finally
+            {
+                // Closing releases the file, which stays locked while its stream is open.
+                if (thisWriter != null) thisWriter.Close();
+            }
 
             // Runs whether or not the files were written.
             UpdateTheTemplateFilePath(cmdTarget, thisTemplateInfo, fileName, fileName2);

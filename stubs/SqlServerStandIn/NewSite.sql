@@ -169,3 +169,6 @@ CREATE TABLE PE_Address (AddressID int PRIMARY KEY, UserName nvarchar(50), Consi
  Province nvarchar(50), City nvarchar(50), Address nvarchar(255), ZipCode nvarchar(10), IsDefault bit)
 CREATE TABLE PE_PaymentLog (PaymentLogID int PRIMARY KEY, UserName nvarchar(50), OrderID int, PaymentNum nvarchar(50), PlatformID int, MoneyPay money, MoneyTrue money,
  PayTime datetime, SuccessTime datetime, Status int, PlatformInfo ntext, Remark ntext)
+
+-- Template
+CREATE TABLE PE_IncludeFile (ID int PRIMARY KEY, Name nvarchar(50), Description nvarchar(255), IncludeType int, FileName nvarchar(100), Template ntext)

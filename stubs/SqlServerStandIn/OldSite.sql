@@ -66,14 +66,14 @@ CREATE TABLE PE_Channel (ChannelID int PRIMARY KEY, OrderID int, ChannelDir nvar
  ChannelPicUrl nvarchar(255), Meta_Keywords nvarchar(255), Meta_Description nvarchar(255), Disabled bit, ShowName bit, ShowNameOnPath bit, ChannelPurview int, OpenType int,
  ItemCount int, ItemChecked int, CommentCount int, Custom_Content ntext, UseCreateHTML int, AutoCreateType int, LinkUrl nvarchar(255), ModuleType int,
  ChannelShortName nvarchar(20), ChannelItemUnit nvarchar(10), arrEnabledTabs nvarchar(255), Template_Index int, DefaultSkinID int)
-INSERT INTO PE_Channel VALUES (3, 1, N'Article', N'UploadFiles', 1, N'文章中心', N'文章&amp;资讯', NULL, N'<meta name="keywords" content="文章">', N'<meta name="description" content="文章频道">', 0, 1, 1, 0, 0, 2, 2, 1, NULL, 0, 1, NULL, 1, N'文章', N'篇', N'Charge', 3, 1)
+INSERT INTO PE_Channel VALUES (3, 1, N'Article', N'UploadFiles', 1, N'文章中心', N'文章&amp;资讯', NULL, N'<meta name="keywords" content="文章">', N'<meta name="description" content="文章频道">', 0, 1, 1, 0, 0, 2, 2, 1, NULL, 0, 1, NULL, 1, N'文章', N'篇', N'Charge', 0, 1)
 INSERT INTO PE_Channel VALUES (4, 2, N'Soft', N'UploadSoft', 1, N'下载中心', NULL, N'soft.gif', NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 2, N'软件', N'个', NULL, 0, 2)
 INSERT INTO PE_Channel VALUES (5, 3, N'Photo', N'UploadPhoto', 1, N'图片中心', N'图片', NULL, NULL, NULL, 0, 1, 1, 0, 1, 2, 2, 0, NULL, 0, 1, NULL, 3, N'图片', N'张', NULL, 0, 0)
 INSERT INTO PE_Channel VALUES (2, 4, N'GuestBook', N'UploadFiles', 1, N'留言板', N'留言''本', NULL, NULL, NULL, 0, 1, 1, 0, 0, 0, 0, 0, NULL, 0, 1, NULL, 4, N'留言', N'条', NULL, 0, 0)
 INSERT INTO PE_Channel VALUES (1, 5, N'Shop', N'UploadShop', 1, N'商城', NULL, NULL, NULL, NULL, 0, 1, 1, 0, 0, 2, 2, 0, NULL, 0, 1, NULL, 5, N'商品', N'件', NULL, 0, 0)
 
-INSERT INTO PE_Class VALUES (1, 3, 1, 0, N'0', 0, 1, 1, N'1,2', 0, 3, 1, N'News', N'', N'新闻', N'提示', N'新闻栏目', NULL, NULL, NULL, 0, 0, 2, NULL, 1, 1, 2)
-INSERT INTO PE_Class VALUES (2, 3, 1, 1, N'0,1', 1, 1, 0, N'2', 0, 0, 2, N'China', N'News/', N'国内''新闻', NULL, NULL, NULL, NULL, NULL, 1, 1, 0, NULL, 1, 0, 0)
+INSERT INTO PE_Class VALUES (1, 3, 1, 0, N'0', 0, 1, 1, N'1,2', 0, 3, 1, N'News', N'', N'新闻', N'提示', N'新闻栏目', NULL, NULL, NULL, 0, 0, 2, NULL, 2, 1, 2)
+INSERT INTO PE_Class VALUES (2, 3, 1, 1, N'0,1', 1, 1, 0, N'2', 0, 0, 2, N'China', N'News/', N'国内''新闻', NULL, NULL, NULL, NULL, NULL, 1, 1, 0, NULL, 0, 0, 0)
 INSERT INTO PE_Class VALUES (3, 3, 1, 0, N'0', 0, 3, 0, N'3', 1, 0, 3, N'Tech', N'', N'科技', NULL, NULL, NULL, NULL, NULL, 0, 0, 0, NULL, 0, 2, 0)
 INSERT INTO PE_Class VALUES (4, 4, 1, 0, N'0', 0, 4, 0, N'4', 0, 0, 1, N'Tools', N'', N'工具', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 1)
 INSERT INTO PE_Class VALUES (5, 5, 1, 0, N'0', 0, 5, 0, N'5', 0, 0, 1, N'Scenery', N'', N'风景', NULL, NULL, NULL, NULL, NULL, 0, 0, 2, NULL, 0, 0, 0)
@@ -368,3 +368,25 @@ CREATE TABLE PE_Payment (PaymentID int PRIMARY KEY, UserName nvarchar(50), Order
  Status int, eBankInfo ntext, Remark ntext)
 INSERT INTO PE_Payment VALUES (1, N'王五', 1, N'PM001', 8, 1999, 1999, '2008-11-01 11:00:00', 3, N'支付宝''交易', N'成功')
 INSERT INTO PE_Payment VALUES (2, N'O''Neil', 2, N'PM002', 13, 39.8, 0, '2008-11-02 11:00:00', 1, NULL, NULL)
+
+-- Template
+CREATE TABLE PE_Skin (SkinID int PRIMARY KEY, SkinName nvarchar(50), Skin_CSS ntext, IsDefault bit, ProjectName nvarchar(50))
+INSERT INTO PE_Skin VALUES (1, N'默认风格', N'body { color: #333; }', 1, N'默认方案')
+INSERT INTO PE_Skin VALUES (2, N'O''Blue', NULL, 0, N'蓝色''风格')
+
+CREATE TABLE PE_Template (TemplateID int PRIMARY KEY, ChannelID int, TemplateName nvarchar(50), TemplateType int, TemplateContent ntext, IsDefault bit, ProjectName nvarchar(50),
+ IsDefaultInProject bit, Deleted bit)
+INSERT INTO PE_Template VALUES (1, 0, N'首页', 1, N'&lt;title&gt;{$PageTitle}&lt;/title&gt;{$Skin_CSS}{$ShowPath}{$MyLabel}{$MyLabel(x,y)}', 1, N'默认方案', 1, 0)
+INSERT INTO PE_Template VALUES (2, 3, N'文章栏目', 2, N'栏目首页{$ShowPath}{$$$}栏目列表', 1, N'默认方案', 1, 0)
+INSERT INTO PE_Template VALUES (3, 3, N'文章内容', 3, N'&lt;title&gt;{$PageTitle}&lt;/title&gt;{$Skin_CSS}内容', 1, N'默认方案', 1, 0)
+INSERT INTO PE_Template VALUES (4, 0, N'O''Index', 1, N'蓝色首页', 0, N'蓝色''风格', 1, 0)
+INSERT INTO PE_Template VALUES (5, 3, N'文章频道首页', 1, N'频道{$Skin_CSS}', 1, N'默认方案', 1, 0)
+
+CREATE TABLE PE_Label (LabelID int PRIMARY KEY, LabelName nvarchar(50), LabelClass nvarchar(50), reFlashTime smallint, LabelType smallint, LabelContent ntext, LabelIntro ntext,
+ fieldlist ntext, Priority int)
+INSERT INTO PE_Label VALUES (1, N'MyLabel', N'自定义', 10, 0, N'&lt;b&gt;{input(1)}&lt;/b&gt;', N'静态标签', N'a|||b|||', 1)
+INSERT INTO PE_Label VALUES (2, N'NewsList', N'数据', 0, 1, N'&lt;ul&gt;{$ShowPath}&lt;/ul&gt;', N'select top 5 * from PE_Article', NULL, 2)
+
+CREATE TABLE PE_JsFile (ID int PRIMARY KEY, JsName nvarchar(50), JsReadme nvarchar(255), ContentType int, JsFileName nvarchar(100), Config ntext, JsType int, ChannelID int)
+INSERT INTO PE_JsFile VALUES (1, N'最新文章', N'首页''调用', 0, N'news.js', N'0|10|true', 0, 3)
+INSERT INTO PE_JsFile VALUES (2, N'商品', NULL, 1, N'goods.js', NULL, 1, 1)
