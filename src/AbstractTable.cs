@@ -6,7 +6,7 @@ using System.Data.Common;
 
 namespace UpgradeDatabase
 {
-    public abstract class AbstractTable
+    public abstract partial class AbstractTable
     {
         public abstract string NewTableName{ get; }
         

@@ -376,9 +376,9 @@ namespace UpgradeDatabase
                             }
                             replacement += " xslt=\"true\" /}";
                             // Group 2 is the inner body of the old block and is kept unchanged
-                            // between the DataSource opening tag and {/PE.DataSource}.
-                            replacement += match.Groups[2].Value;
-                            replacement += "{/PE.DataSource}";
+                            // in a Repeat of the DataSource.
+                            replacement += "{PE.Repeat id=\"" + sourceId + "\" loop=\"10\"}" + match.Groups[2].Value;
+                            replacement += "{/PE.Repeat}";
                             m_TemplateContent.Replace(match.Groups[0].Value, replacement);
                         }
                         break;
@@ -391,11 +391,11 @@ namespace UpgradeDatabase
                         {
                             i++;
                             string sourceId = labelConvertInfo.Id + i.ToString();
-                            // Group 1 is the body kept inside the DataSource; ids are numbered per
-                            // match as in the Template branch.
+                            // Group 1 is the body kept in a Repeat of the DataSource; ids are
+                            // numbered per match as in the Template branch.
                             string replacement = "{PE.DataSource id=\"" + sourceId + "\" datasource=\"" + labelConvertInfo.NewLabelName + "\"  xslt=\"true\" /}";
-                            replacement += match.Groups[1].Value;
-                            replacement += "{/PE.DataSource}";
+                            replacement += "{PE.Repeat id=\"" + sourceId + "\" loop=\"10\"}" + match.Groups[1].Value;
+                            replacement += "{/PE.Repeat}";
                             m_TemplateContent.Replace(match.Groups[0].Value, replacement);
                         }
                         break;
@@ -473,7 +473,6 @@ namespace UpgradeDatabase
                                             case "UsePage":  //是否添加分页标签.目前不支持单个参数控制其他模块标签
                                                 if (nowNode == null)//如果没找到对应的参数，则认为是单纯的栏目ID
                                                 {
-                                                    replacementPattern += newNames[i] + "=\"" + XmlEncode(paraType) + "\" ";
                                                     #region 栏目参数增量处理"
                                                     int cid = 0;
                                                     int.TryParse(paraType, out cid);

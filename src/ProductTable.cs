@@ -142,8 +142,8 @@ namespace UpgradeDatabase
             {
                 if (rdrQuery.Read())
                 {
-                    channelDir = rdrQuery.GetString("ChannelDir");
-                    uploadDir = rdrQuery.GetString("UploadDir");
+                    channelDir = EscapeSql(rdrQuery.GetString("ChannelDir"));
+                    uploadDir = EscapeSql(rdrQuery.GetString("UploadDir"));
                 }
             }
 
@@ -299,7 +299,7 @@ namespace UpgradeDatabase
         /// </summary>
         protected string ConvertProductThumb(string channelDir, string uploadDir, NullableDataReader rdrSource)
         {
-            string thumbnailPath = rdrSource.GetString("ProductThumb");
+            string thumbnailPath = EscapeSql(rdrSource.GetString("ProductThumb"));
             if (!string.IsNullOrEmpty(thumbnailPath))
             {
                 if (thumbnailPath.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
@@ -340,7 +340,7 @@ namespace UpgradeDatabase
         /// </summary>
         protected string ConvertUploadFiles(string channelDir, string uploadDir, NullableDataReader rdrSource)
         {
-            string uploadFiles = rdrSource.GetString("UploadFiles");
+            string uploadFiles = EscapeSql(rdrSource.GetString("UploadFiles"));
             StringBuilder newUploadFiles = new StringBuilder("'");
             if (!string.IsNullOrEmpty(uploadFiles))
             {

@@ -316,9 +316,9 @@ CREATE TABLE PE_Product (ProductID int PRIMARY KEY, ChannelID int, ClassID int, 
 INSERT INTO PE_Product VALUES (1, 1, 6, N'华为''手机', N'admin', 20, '2008-10-01 10:00:00', '2008-09-01 10:00:00', 1, 1, 0, 2, 1, N'部', N'phone.jpg', 12, 1999, 2499,
  1899, 1799, 1, 1700, 1600, 1500, 10, 50, 100, N'3', 1, 10, 5, 0, 1, 1, 0.9, 1.5, 1, NULL, NULL, N'&lt;b&gt;热卖&lt;/b&gt;', 1, 100,
  5, 10, 3, N'P001', N'690123', N'华为''技术', N'荣耀', N'智能手机', N'说明&amp;书', 1, 5, N'|手机|', N'H1', N'标准版', N'a.jpg', 0, 0)
-INSERT INTO PE_Product VALUES (2, 1, -1, N'手机壳', N'editor', 0, '2008-10-02 10:00:00', '2008-09-02 10:00:00', 1, 0, 1, 0, 2, N'个', NULL, 0, 19.9, 29.9,
+INSERT INTO PE_Product VALUES (2, 1, -1, N'手机壳', N'editor', 0, '2008-10-02 10:00:00', '2008-09-02 10:00:00', 1, 0, 1, 0, 2, N'个', N'case''s.jpg', 0, 19.9, 29.9,
  19.9, 19.9, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, 0, 0, 1, 1, 0.05, 0, N'1', NULL, NULL, 2, 50,
- 0, 5, 0, N'P002', NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, NULL, NULL, 0, 0)
+ 0, 5, 0, N'P002', NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, NULL, N'b''1.jpg', 0, 0)
 INSERT INTO PE_Product VALUES (3, 1, 6, N'赠品耳机', N'admin', 0, '2008-10-03 10:00:00', '2008-09-03 10:00:00', 1, 0, 0, 0, 4, N'副', N'ear.jpg', 0, 0, 99,
  0, 0, 0, 0, 0, 0, 0, 0, 0, NULL, 0, 0, 0, 0, 0, 1, 1, 0.2, 0, NULL, NULL, N'赠品', 1, 30,
  0, 5, 0, N'G001', NULL, NULL, NULL, NULL, NULL, 0, 0, NULL, NULL, NULL, NULL, 0, 0)

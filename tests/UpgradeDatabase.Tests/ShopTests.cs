@@ -24,6 +24,9 @@ namespace UpgradeDatabase.Tests
                 Assert.Equal(products.Rows[0]["ProductID"].ToString(), products.Rows[1]["DependentProducts"]);
                 // A product with ClassID -1 sits on its channel's node (ClassMaxId 6 + channel 1).
                 Assert.Equal(7, products.Rows[1]["NodeId"]);
+                // Paths with a quote still make valid SQL.
+                Assert.Equal("Shop_UploadShop/case's.jpg", db.Query("NewSite", "select ProductThumb from PE_CommonProduct where ProductID = " + products.Rows[1]["ProductID"]).Rows[0][0]);
+                Assert.Equal("Shop_UploadShop/b'1.jpg", db.Query("NewSite", "select UploadFiles from PE_U_Product where ID = " + products.Rows[1]["ProductID"]).Rows[0][0]);
                 Assert.Equal("赠品耳机", db.Query("NewSite", "select PresentName from PE_Present").Rows[0][0]);
                 DataTable items = db.Query("NewSite", "select ProductID, Weight, ProductName from PE_OrderItem order by ItemID");
                 Assert.Equal(new object[] { products.Rows[0]["ProductID"], "1.5", "华为'手机" }, items.Rows[0].ItemArray);

@@ -39,7 +39,7 @@ namespace UpgradeDatabase.Tests
                 Assert.Equal("/内容页模板/文章内容.html", db.Query("NewSite", "select DefaultTemplateFile from PE_Model where ModelID = 1").Rows[0][0]);
                 Assert.Equal("/内容页模板/文章内容_Skin_1.html", db.Query("NewSite", "select TemplateFile from PE_CommonModel where GeneralId = 1").Rows[0][0]);
                 DataTable includes = db.Query("NewSite", "select Name, IncludeType, Template from PE_IncludeFile order by ID");
-                Assert.Equal(new object[] { "最新文章", 1, "{$GetArticleList(0,10,true)}" }, includes.Rows[0].ItemArray);
+                Assert.Equal(new object[] { "最新文章", 1, "{PE.Label id=\"GetArticleList\" input0=\"0\" input1=\"10\" input2=\"true\" /}" }, includes.Rows[0].ItemArray);
             }
         }
     }
