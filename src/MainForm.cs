@@ -156,9 +156,6 @@ namespace UpgradeDatabase
                     break;
                 }
                 m_CurrentTable = table;
-                table.ConnSource = source.Connection;
-                table.ConnSourceTemp = source.Connection;
-                table.ConnTarget = target.Connection;
                 table.SourceProvider = source.DataProviderName;
                 table.TargetProvider = target.DataProviderName;
                 table.OldDataBaseVersion = oldVersion;
@@ -167,6 +164,9 @@ namespace UpgradeDatabase
                 bool failed = false;
                 try
                 {
+                    table.ConnSource = source.Connection;
+                    table.ConnSourceTemp = source.Connection;
+                    table.ConnTarget = target.Connection;
                     int count = table.NumberToUpgrade;
                     UpdateUI(delegate { m_Progress.Value = 0; m_Progress.Maximum = Math.Max(count, 1); });
                     table.Upgrade();
@@ -179,9 +179,10 @@ namespace UpgradeDatabase
                 }
                 finally
                 {
-                    table.ConnSource.Dispose();
-                    table.ConnSourceTemp.Dispose();
-                    table.ConnTarget.Dispose();
+                    foreach (IDisposable conn in new IDisposable[] { table.ConnSource, table.ConnSourceTemp, table.ConnTarget })
+                    {
+                        if (conn != null) conn.Dispose();
+                    }
                 }
                 string log = table.LogMessage.ToString();
                 UpdateUI(delegate { m_Log.AppendText(log); });

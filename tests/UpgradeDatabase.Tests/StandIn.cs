@@ -62,11 +62,16 @@ namespace UpgradeDatabase.Tests
         /// </summary>
         public string Upgrade(string oldVersion, params string[] modules)
         {
+            return UpgradeInto(ConnectionString("NewSite"), oldVersion, modules);
+        }
+
+        public string UpgradeInto(string target, string oldVersion, params string[] modules)
+        {
             using (MainForm form = new MainForm())
             {
                 form.Show();
                 Find<TextBox>(form, "SourceConnection").Text = ConnectionString("OldSite");
-                Find<TextBox>(form, "TargetConnection").Text = ConnectionString("NewSite");
+                Find<TextBox>(form, "TargetConnection").Text = target;
                 Find<TextBox>(form, "OldVersion").Text = oldVersion;
                 foreach (string module in modules)
                 {

@@ -29,5 +29,19 @@ namespace UpgradeDatabase.Tests
                 Assert.Equal(0, db.Query("NewSite", "select count(*) from sys.objects where object_id = OBJECT_ID('PE_SurveyRecord2') and type in (N'U')").Rows[0][0]);
             }
         }
+
+        [Fact]
+        public void ARerunReplacesTheRecordsAndKeepsOneVoteRowAnOption()
+        {
+            using (StandIn db = new StandIn())
+            {
+                db.Upgrade("", "Survey");
+                string log = db.Upgrade("", "Survey");
+
+                Assert.DoesNotContain("异常", log);
+                Assert.Equal(2, db.Query("NewSite", "select count(*) from PE_SurveyRecord1").Rows[0][0]);
+                Assert.Equal(6, db.Query("NewSite", "select count(*) from PE_SurveyVote").Rows[0][0]);
+            }
+        }
     }
 }

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace UpgradeDatabase.Tests
+{
+    public class MainFormTests
+    {
+        [Fact]
+        public void TestConnectionSaysWhetherTheCatalogCanBeOpened()
+        {
+            using (StandIn db = new StandIn())
+            {
+                Assert.True(db.Info("OldSite").TestConnection());
+                Assert.True(db.Info("NewSite").TestConnection());
+                Assert.False(db.Info("NoSuchSite").TestConnection());
+                DbConnectionInfo wrongPassword = db.Info("NewSite");
+                wrongPassword.ConnectionString = wrongPassword.ConnectionString.Replace("Password=upgrade", "Password=wrong");
+                Assert.False(wrongPassword.TestConnection());
+            }
+        }
+
+        [Fact]
+        public void AFailingTableStopsTheRunAndIsLogged()
+        {
+            using (StandIn db = new StandIn())
+            {
+                string log = db.UpgradeInto(db.ConnectionString("NoSuchSite"), "", "UserAdmin");
+
+                // ConfigTable is the first table that opens the target.
+                Assert.Contains("升级PE_Config失败", log);
+                Assert.DoesNotContain("升级管理员信息", log);
+                Assert.Contains("NoSuchSite", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Error.Log")));
+                // A connection string that cannot be read fails the first table the same way.
+                Assert.Contains("失败", db.UpgradeInto("Data Source", "", "UserAdmin"));
+            }
+        }
+    }
+}
