@@ -87,7 +87,7 @@ namespace UpgradeDatabase
             Button test = new Button();
             test.Name = "Test" + name;
             test.Text = "测试连接";
-            test.SetBounds(540, top + 24, 90, 22);
+            test.SetBounds(540, top + 23, 90, 25);
             test.Click += delegate
             {
                 bool connected = GetConnectionInfo(provider, connection).TestConnection();
