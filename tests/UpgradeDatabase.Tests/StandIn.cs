@@ -62,10 +62,13 @@ namespace UpgradeDatabase.Tests
         /// </summary>
         public string Upgrade(string oldVersion, params string[] modules)
         {
-            return UpgradeInto(ConnectionString("NewSite"), oldVersion, modules);
+            return UpgradeInto(ConnectionString("NewSite"), oldVersion, false, modules);
         }
 
-        public string UpgradeInto(string target, string oldVersion, params string[] modules)
+        /// <summary>
+        /// The same into the given target; with cancel, 取消 is pressed right after 开始升级.
+        /// </summary>
+        public string UpgradeInto(string target, string oldVersion, bool cancel, params string[] modules)
         {
             using (MainForm form = new MainForm())
             {
@@ -78,6 +81,10 @@ namespace UpgradeDatabase.Tests
                     Find<CheckBox>(form, module).Checked = true;
                 }
                 Thread run = form.StartUpgrade();
+                if (cancel)
+                {
+                    Find<Button>(form, "Cancel").PerformClick();
+                }
                 while (run.IsAlive)
                 {
                     Application.DoEvents();
