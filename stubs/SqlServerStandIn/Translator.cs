@@ -165,19 +165,9 @@ namespace SqlServerStandIn
                 {
                     tokens[i] = token.Substring(1);
                 }
-                else if (Is(token, "DataLength") || Is(token, "len"))
+                else if (Is(token, "DataLength"))
                 {
                     tokens[i] = "length";
-                }
-                else if (Is(token, "ISNULL"))
-                {
-                    tokens[i] = "IFNULL";
-                }
-                else if (Is(token, "GETDATE"))
-                {
-                    tokens[i] = "datetime";
-                    tokens.RemoveRange(i + 1, 2);
-                    tokens.InsertRange(i + 1, new[] { "(", "'now'", ",", "'localtime'", ")" });
                 }
                 else if (i == 0 && Is(token, "INSERT") && tokens.Count > 1 && !Is(tokens[1], "INTO"))
                 {
