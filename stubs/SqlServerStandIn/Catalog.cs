@@ -131,8 +131,8 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// The SQL Server type of a column from its declared type: int, smallint, tinyint, bigint,
-        /// bit, datetime, money, float or nvarchar; "" for an expression, typed from its values.
+        /// The SQL Server type of a column from its declared type: int, smallint, tinyint, bit,
+        /// datetime, money, float or nvarchar; "" for an expression, typed from its values.
         /// </summary>
         private static string SqlType(string declared)
         {
@@ -152,22 +152,11 @@ namespace SqlServerStandIn
                     return "int";
                 case "smallint":
                 case "tinyint":
-                case "bigint":
                 case "bit":
                 case "money":
                 case "float":
-                    return name;
-                case "smallmoney":
-                case "decimal":
-                case "numeric":
-                    return "money";
-                case "real":
-                    return "float";
                 case "datetime":
-                case "smalldatetime":
-                case "date":
-                case "datetime2":
-                    return "datetime";
+                    return name;
             }
             return "nvarchar";
         }

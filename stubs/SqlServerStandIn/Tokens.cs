@@ -202,50 +202,22 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// One parameter: name, status, type and value, for the types SqlClient sends for int,
-        /// bit, float, decimal, money, datetime and string values.
+        /// One parameter: name, status, type and value; SqlClient sends the program's string
+        /// parameters as nvarchar, of up to 4000 characters or (max).
         /// </summary>
         public KeyValuePair<string, object> Parameter()
         {
             string name = Encoding.Unicode.GetString(Bytes(Byte() * 2));
             Byte();
             byte type = Byte();
-            object value;
-            switch (type)
+            if (type != 0xE7)
             {
-                case 0x26:
-                case 0x68:
-                case 0x6D:
-                case 0x6E:
-                case 0x6F:
-                    Byte();
-                    value = Fixed(type, Bytes(Byte()));
-                    break;
-                case 0x6A:
-                case 0x6C:
-                    Byte();
-                    Byte();
-                    byte scale = Byte();
-                    byte[] number = Bytes(Byte());
-                    value = number.Length == 0 ? (object)DBNull.Value : Decimal(number, scale);
-                    break;
-                case 0x2A:
-                    Byte();
-                    byte[] stamp = Bytes(Byte());
-                    value = stamp.Length == 0 ? (object)DBNull.Value : DateTime2(stamp);
-                    break;
-                case 0xE7:
-                case 0xA7:
-                    int max = UShort();
-                    Bytes(5);
-                    byte[] text = max == 0xFFFF ? Plp() : Short();
-                    Encoding encoding = type == 0xE7 ? Encoding.Unicode : Encoding.Default;
-                    value = text == null ? (object)DBNull.Value : encoding.GetString(text);
-                    break;
-                default:
-                    throw new NotSupportedException("parameter type 0x" + type.ToString("X2"));
+                throw new NotSupportedException("parameter type 0x" + type.ToString("X2"));
             }
-            return new KeyValuePair<string, object>(name, value);
+            int max = UShort();
+            Bytes(5);
+            byte[] text = max == 0xFFFF ? Plp() : Short();
+            return new KeyValuePair<string, object>(name, text == null ? (object)DBNull.Value : Encoding.Unicode.GetString(text));
         }
 
         private byte[] Short()
@@ -272,57 +244,6 @@ namespace SqlServerStandIn
             }
             m_Position += 4;
             return value.ToArray();
-        }
-
-        private static object Fixed(byte type, byte[] value)
-        {
-            if (value.Length == 0)
-            {
-                return DBNull.Value;
-            }
-            switch (type)
-            {
-                case 0x68:
-                    return value[0] != 0;
-                case 0x6D:
-                    return value.Length == 4 ? BitConverter.ToSingle(value, 0) : BitConverter.ToDouble(value, 0);
-                case 0x6E:
-                    long money = value.Length == 4 ? BitConverter.ToInt32(value, 0) : ((long)BitConverter.ToInt32(value, 0) << 32) | BitConverter.ToUInt32(value, 4);
-                    return money / 10000m;
-                case 0x6F:
-                    int days = BitConverter.ToInt32(value, 0);
-                    uint time = BitConverter.ToUInt32(value, 4);
-                    return new DateTime(1900, 1, 1).AddDays(days).AddMilliseconds(time * 10 / 3.0);
-            }
-            switch (value.Length)
-            {
-                case 1: return (long)value[0];
-                case 2: return (long)BitConverter.ToInt16(value, 0);
-                case 4: return (long)BitConverter.ToInt32(value, 0);
-            }
-            return BitConverter.ToInt64(value, 0);
-        }
-
-        private static decimal Decimal(byte[] value, byte scale)
-        {
-            int[] bits = new int[4];
-            for (int i = 1; i < value.Length && i <= 12; i++)
-            {
-                bits[(i - 1) / 4] |= value[i] << (8 * ((i - 1) % 4));
-            }
-            return new decimal(bits[0], bits[1], bits[2], value[0] == 0, scale);
-        }
-
-        private static DateTime DateTime2(byte[] value)
-        {
-            int dateAt = value.Length - 3;
-            long ticks = 0;
-            for (int i = dateAt - 1; i >= 0; i--)
-            {
-                ticks = (ticks << 8) | value[i];
-            }
-            int days = value[dateAt] | (value[dateAt + 1] << 8) | (value[dateAt + 2] << 16);
-            return DateTime.MinValue.AddDays(days).AddTicks(ticks);
         }
     }
 }

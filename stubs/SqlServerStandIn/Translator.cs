@@ -27,9 +27,7 @@ namespace SqlServerStandIn
 
         private static readonly HashSet<string> m_Types = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "int", "integer", "smallint", "tinyint", "bigint", "bit", "datetime", "smalldatetime", "date", "datetime2",
-            "money", "smallmoney", "decimal", "numeric", "float", "real", "nvarchar", "varchar", "nchar", "char",
-            "ntext", "text", "xml", "uniqueidentifier", "image", "varbinary"
+            "int", "smallint", "tinyint", "bit", "datetime", "money", "float", "nvarchar", "ntext"
         };
 
         private static readonly HashSet<string> m_StatementStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)

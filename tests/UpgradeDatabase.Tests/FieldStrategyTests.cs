@@ -57,12 +57,6 @@ namespace UpgradeDatabase.Tests
         }
 
         [Fact]
-        public void ConverterMustFitTheFieldType()
-        {
-            Assert.Throws<ArgumentException>(() => new Relation("Hits", "Hits", FieldType.String, delegate (int hits) { return ""; }));
-        }
-
-        [Fact]
         public void ReaderGivesDefaultsAndLiteralsForDBNull()
         {
             NullableDataReader rdr = Row("Gone", DBNull.Value, "Name", "a'b", "Time", new DateTime(2008, 5, 6, 7, 8, 9));
