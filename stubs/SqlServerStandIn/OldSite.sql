@@ -20,7 +20,7 @@ CREATE TABLE PE_Config (SiteName nvarchar(50), SiteTitle nvarchar(100), SiteUrl 
  SMSUserName nvarchar(50), SMSKey nvarchar(50), Mobiles nvarchar(100), SendMessageToAdminWhenOrder bit, MessageOfOrder ntext, MessageOfAddRemit ntext, MessageOfAddIncome ntext,
  MessageOfAddPayment ntext, MessageOfExchangePoint ntext, MessageOfAddPoint ntext, MessageOfMinusPoint ntext, MessageOfExchangeValid ntext, MessageOfAddValid ntext,
  MessageOfMinusValid ntext, PayOnlineProvider int, PayOnlineShopID nvarchar(50), PayOnlineKey nvarchar(100), PayOnlineRate float)
-INSERT INTO PE_Config VALUES (N'动易&amp;网站', N'我的网站', N'http://www.example.com', N'/', N'images/logo.gif', N'images/banner.gif',
+INSERT INTO PE_Config VALUES (N'示例&amp;网站', N'我的网站', N'http://www.example.com', N'/', N'images/logo.gif', N'images/banner.gif',
  N'站长', N'webmaster@example.com', N'版权所有', N'<meta name="keywords" content="新闻,文章">', N'<meta content="网站描述" name="description">', 1, N'AD', 100,
  N'Admin', 0, 1, N'127.0.0.1|||10.0.0.1', 1, 0, 1, 0, 4, 20, N'admin', N'Email', 1, 0, 1, N'问1$$$答1$$$问2$$$答2$$$问3$$$答3',
  10, 5.5, 20, 30, 1, 10, 2, 100, 50, 1.5, N'点券', N'点', N'请验证{$UserName}',
@@ -142,7 +142,7 @@ INSERT INTO PE_DownServer VALUES (1, N'电信下载', N'http://dx.example.com', 
 INSERT INTO PE_DownServer VALUES (2, N'O''网通', N'http://wt.example.com', N'wt.gif', 2, 1)
 
 CREATE TABLE PE_KeyLink (ID int PRIMARY KEY, Source nvarchar(50), ReplaceText nvarchar(255), LinkType tinyint, ReplaceType smallint, Priority smallint, OpenType tinyint)
-INSERT INTO PE_KeyLink VALUES (1, N'动易', N'http://www.example.com', 0, 1, 1, 1)
+INSERT INTO PE_KeyLink VALUES (1, N'示例', N'http://www.example.com', 0, 1, 1, 1)
 INSERT INTO PE_KeyLink VALUES (2, N'O''K', NULL, 1, 0, 2, 0)
 
 CREATE TABLE PE_Special (SpecialID int PRIMARY KEY, ChannelID int, SpecialName nvarchar(50), SpecialDir nvarchar(50), SpecialPicUrl nvarchar(255), ReadMe ntext, OrderID int,

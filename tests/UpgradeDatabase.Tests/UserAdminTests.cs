@@ -29,7 +29,7 @@ namespace UpgradeDatabase.Tests
                 Assert.Equal("<b>问候</b>", messages.Rows[0]["Content"]);
                 Assert.Equal(1, messages.Rows[1]["IsRead"]);
                 string siteConfig = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Website/Config/Site.config"));
-                Assert.Contains("<SiteName>动易&amp;网站</SiteName>", siteConfig);
+                Assert.Contains("<SiteName>示例&amp;网站</SiteName>", siteConfig);
                 Assert.Contains("<TemplateDir>/Template/默认方案</TemplateDir>", siteConfig);
             }
         }
