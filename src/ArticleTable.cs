@@ -184,7 +184,7 @@ namespace UpgradeDatabase
                 #region 站内链接和单页面处理
 
                 string linkUrl = rdrSource.GetString("LinkUrl");
-                if (!string.IsNullOrEmpty(linkUrl) && linkUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                if (!string.IsNullOrEmpty(linkUrl) && (linkUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || linkUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
                 {
                     //为跳转链接
                     int redirectLinkModelId = (int)AppDomain.CurrentDomain.GetData("RedirectLinkModelId");
@@ -504,7 +504,7 @@ namespace UpgradeDatabase
                 // prefix.
                 if (defaultPicUrl.StartsWith(("/" + channelDir + "/" + uploadDir + "/"), StringComparison.CurrentCultureIgnoreCase))
                 {
-                    return "'" + QuoteText(defaultPicUrl.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/")) + "'";
+                    return "'" + QuoteText(channelDir + "_" + uploadDir + "/" + defaultPicUrl.Substring(("/" + channelDir + "/" + uploadDir + "/").Length)) + "'";
                 }
                 else if (defaultPicUrl.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) || defaultPicUrl.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) || defaultPicUrl.StartsWith("/"))
                 {
@@ -546,7 +546,7 @@ namespace UpgradeDatabase
                     // pipe-separated.
                     if (str.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        uploadFs.Append(QuoteText(str.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/")));
+                        uploadFs.Append(QuoteText(channelDir + "_" + uploadDir + "/" + str.Substring(("/" + channelDir + "/" + uploadDir + "/").Length)));
                     }
                     else
                     {

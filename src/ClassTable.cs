@@ -277,7 +277,11 @@ namespace UpgradeDatabase
         protected string ConvertParentDirField(NullableDataReader rdrSource)
         {
             string parentDir = rdrSource.GetString("ParentDir");
-            // Unlike ConvertNodeIdentifierField, no slash is added here when ParentDir lacks one.
+            // As in ConvertNodeIdentifierField, a ParentDir without its leading slash gets one.
+            if (string.IsNullOrEmpty(parentDir) || !parentDir.StartsWith("/"))
+            {
+                parentDir = "/" + parentDir;
+            }
             parentDir = "/" + rdrSource.GetString("ChannelDir") + parentDir;
             return parentDir;
         }

@@ -38,13 +38,13 @@ namespace UpgradeDatabase
         private int GetGeneralId(int infoId, int moduleType)
         {
             // Both arrays are indexed by ModuleType 1 to 5, so slot 0 is only a placeholder. Type
-            // 4 has no ID field, so it has no usable lookup.
+            // 4 has no ID field, so it has no usable lookup and, like type 0, keeps GeneralId 0.
             string[] strModuleName = new string[] { "", "PE_Article", "PE_Soft", "PE_Photo", "PE_GuestBook", "PE_Product" };
             string[] strIDField = new string[] { "", "ArticleID", "SoftID", "PhotoID", "", "ProductID" };
             int generalId = 0;
 
             // Types above 5 are never looked up and keep GeneralId 0.
-            if (moduleType <= 5)
+            if (moduleType <= 5 && strIDField[moduleType].Length > 0)
             {
                 #region 根据测试项的信息id查找所属频道再查找所对应的通用模型Id
 

@@ -334,7 +334,7 @@ namespace UpgradeDatabase
             {
                 if (photoThumb.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    return "'" + photoThumb.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/").Replace("'", "''") + "'";
+                    return "'" + (channelDir + "_" + uploadDir + "/" + photoThumb.Substring(("/" + channelDir + "/" + uploadDir + "/").Length)).Replace("'", "''") + "'";
                 }
                 else if (photoThumb.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) || photoThumb.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) || photoThumb.StartsWith("/"))
                 {
@@ -371,7 +371,7 @@ namespace UpgradeDatabase
                         string filePath = fileInfo[1];
                         if (filePath.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                         {
-                            downloadUrl.Replace(filePath, filePath.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/"));
+                            downloadUrl.Replace(filePath, channelDir + "_" + uploadDir + "/" + filePath.Substring(("/" + channelDir + "/" + uploadDir + "/").Length));
                         }
                         else if (!filePath.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) && !filePath.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) && !filePath.StartsWith("/"))
                         {

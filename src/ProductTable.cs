@@ -305,7 +305,7 @@ namespace UpgradeDatabase
                 if (thumbnailPath.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                 {
                     return "'" +
-                           thumbnailPath.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/") +
+                           channelDir + "_" + uploadDir + "/" + thumbnailPath.Substring(("/" + channelDir + "/" + uploadDir + "/").Length) +
                            "'";
                 }
                 else if (thumbnailPath.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) ||

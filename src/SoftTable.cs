@@ -371,7 +371,7 @@ namespace UpgradeDatabase
                 // are kept as they are, and a bare name gets the S_U/ prefix.
                 if (SoftPicUrl.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    return "'" + SoftPicUrl.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/") + "'";
+                    return "'" + channelDir + "_" + uploadDir + "/" + SoftPicUrl.Substring(("/" + channelDir + "/" + uploadDir + "/").Length) + "'";
                 }
                 else if (SoftPicUrl.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) || SoftPicUrl.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) || SoftPicUrl.StartsWith("/"))
                 {
@@ -400,13 +400,16 @@ namespace UpgradeDatabase
             {
                 if (DownloadUrl.StartsWith("@@@"))
                 {
-                    if (DownloadUrl.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
+                    // The server-list form: the path after the "@@@" marker is rewritten, and the
+                    // marker stays in front, e.g. "@@@a.zip" becomes "@@@S_U/a.zip".
+                    string serverPath = DownloadUrl.Substring(3);
+                    if (serverPath.StartsWith("/" + channelDir + "/" + uploadDir + "/", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        result.Replace(DownloadUrl, DownloadUrl.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/"));
+                        result.Remove(3, ("/" + channelDir + "/" + uploadDir + "/").Length).Insert(3, channelDir + "_" + uploadDir + "/");
                     }
-                    else if (!DownloadUrl.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) && !DownloadUrl.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) && !DownloadUrl.StartsWith("/"))
+                    else if (!serverPath.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) && !serverPath.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) && !serverPath.StartsWith("/"))
                     {
-                        result.Replace(DownloadUrl, channelDir + "_" + uploadDir + "/" + DownloadUrl);
+                        result.Insert(3, channelDir + "_" + uploadDir + "/");
                     }
                 }
                 else
@@ -425,7 +428,7 @@ namespace UpgradeDatabase
                             {
                                 // StringBuilder.Replace changes every occurrence of Url in the
                                 // whole text, not only this entry.
-                                result.Replace(Url, Url.Replace("/" + channelDir + "/" + uploadDir + "/", channelDir + "_" + uploadDir + "/"));
+                                result.Replace(Url, channelDir + "_" + uploadDir + "/" + Url.Substring(("/" + channelDir + "/" + uploadDir + "/").Length));
                             }
                             else if (!Url.StartsWith("http://", StringComparison.CurrentCultureIgnoreCase) && !Url.StartsWith("https://", StringComparison.CurrentCultureIgnoreCase) && !Url.StartsWith("/"))
                             {

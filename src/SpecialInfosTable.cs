@@ -53,11 +53,11 @@ namespace UpgradeDatabase
         private int GetGeneralId(int infoId, int moduleType)
         {
             // Both arrays are indexed by ModuleType 1 to 5, with index 0 unused. A ModuleType
-            // above 5 returns 0.
+            // above 5, or 0 or 4, which have no key field, returns 0.
             string[] TableNames = new string[] { "", "PE_Article", "PE_Soft", "PE_Photo", "PE_GuestBook", "PE_Product" };
             string[] KeyFieldNames = new string[] { "", "ArticleID", "SoftID", "PhotoID", "", "ProductID" };
             int result = 0;
-            if (moduleType <= 5)
+            if (moduleType <= 5 && KeyFieldNames[moduleType].Length > 0)
             {
                 DbCommand cmdSource = ConnSourceTemp.CreateCommand();
                 cmdSource.CommandText = "SELECT ChannelID FROM " + TableNames[moduleType] + " WHERE " + KeyFieldNames[moduleType] + "=" + infoId;

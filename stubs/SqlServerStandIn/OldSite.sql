@@ -95,8 +95,8 @@ CREATE TABLE PE_Article (ArticleID int PRIMARY KEY, ChannelID int, ClassID int, 
  Content ntext, TitleFontColor nvarchar(20), Intro ntext, Stars int, PaginationType int, MaxCharPerPage int, DefaultPicUrl nvarchar(255), UploadFiles ntext, Receive bit,
  ReceiveUser ntext, Received ntext, ReceiveType int, SkinID int, TemplateID int, MY_Source nvarchar(255))
 INSERT INTO PE_Article VALUES (1, 3, 2, 0, 3, NULL, N'第一篇''文章', N'admin', 5, '2008-06-01 08:00:00', N'编辑', N'第一篇文章全题', N'副题', N'作者甲', N'本站', N'|新闻|', 1,
- N'&lt;p&gt;正文[InstallDir_ChannelDir]{$UploadDir}/a.jpg&lt;/p&gt;', N'#FF0000', N'简介', 3, 1, 1000, N'[InstallDir_ChannelDir]{$UploadDir}/a.jpg', N'a.jpg', 0, NULL, NULL, 0, 0, 0, N'新华社')
-INSERT INTO PE_Article VALUES (2, 3, 3, 0, 3, N'http://example.com/x', N'转向链接', N'editor', 0, '2008-06-02 09:00:00', NULL, NULL, NULL, NULL, NULL, NULL, 0,
+ N'&lt;p&gt;正文[InstallDir_ChannelDir]{$UploadDir}/a.jpg&lt;/p&gt;', N'#FF0000', N'简介', 3, 1, 1000, N'/article/uploadfiles/a.jpg', N'/ARTICLE/UploadFiles/b.jpg|c.jpg', 0, NULL, NULL, 0, 0, 0, N'新华社')
+INSERT INTO PE_Article VALUES (2, 3, 3, 0, 3, N'https://example.com/x', N'转向链接', N'editor', 0, '2008-06-02 09:00:00', NULL, NULL, NULL, NULL, NULL, NULL, 0,
  NULL, NULL, NULL, 0, 0, 0, NULL, NULL, 0, NULL, NULL, 0, 0, 0, NULL)
 
 CREATE TABLE PE_Soft (SoftID int PRIMARY KEY, ChannelID int, ClassID int, Deleted bit, Status int, SoftName nvarchar(255), Inputer nvarchar(50), Hits int, DayHits int, WeekHits int,
@@ -128,6 +128,7 @@ CREATE TABLE PE_Comment (CommentID int PRIMARY KEY, InfoID int, ModuleType int, 
  UserName nvarchar(50), ReplyContent ntext, ReplyName nvarchar(50), ReplyTime datetime)
 INSERT INTO PE_Comment VALUES (1, 1, 1, N'好&amp;文章', '2008-06-03 10:00:00', 1, N'5', N'127.0.0.1', N'王五', N'谢谢', N'admin', '2008-06-04 10:00:00')
 INSERT INTO PE_Comment VALUES (2, 1, 3, N'O''Hare好看', '2008-08-03 10:00:00', 0, N'', N'10.0.0.1', N'{$UserName}', NULL, NULL, NULL)
+INSERT INTO PE_Comment VALUES (3, 1, 4, N'留言评论', '2008-09-03 10:00:00', 1, NULL, NULL, NULL, NULL, NULL, NULL)
 
 CREATE TABLE PE_Favorite (ID int PRIMARY KEY, UserID int, InfoID int, ChannelID int, DateAndTime datetime)
 INSERT INTO PE_Favorite VALUES (1, 1, 1, 3, '2008-06-05 10:00:00')
@@ -154,6 +155,7 @@ CREATE TABLE PE_InfoS (InfoID int PRIMARY KEY, SpecialID int, ItemID int, Module
 INSERT INTO PE_InfoS VALUES (1, 1, 1, 1)
 INSERT INTO PE_InfoS VALUES (2, 2, 1, 3)
 INSERT INTO PE_InfoS VALUES (3, 0, 2, 1)
+INSERT INTO PE_InfoS VALUES (4, 1, 1, 4)
 
 -- Guest
 CREATE TABLE PE_GuestKind (KindID int PRIMARY KEY, KindName nvarchar(50), ReadMe ntext, OrderID int)
@@ -381,11 +383,12 @@ INSERT INTO PE_Template VALUES (2, 3, N'文章栏目', 2, N'栏目首页{$ShowPa
 INSERT INTO PE_Template VALUES (3, 3, N'文章内容', 3, N'&lt;title&gt;{$PageTitle}&lt;/title&gt;{$Skin_CSS}内容', 1, N'默认方案', 1, 0)
 INSERT INTO PE_Template VALUES (4, 0, N'O''Index', 1, N'蓝色首页', 0, N'蓝色''风格', 1, 0)
 INSERT INTO PE_Template VALUES (5, 3, N'文章频道首页', 1, N'频道{$Skin_CSS}', 1, N'默认方案', 1, 0)
+INSERT INTO PE_Template VALUES (6, 4, N'下载栏目', 2, N'下载栏目首页', 1, N'默认方案', 1, 0)
 
 CREATE TABLE PE_Label (LabelID int PRIMARY KEY, LabelName nvarchar(50), LabelClass nvarchar(50), reFlashTime smallint, LabelType smallint, LabelContent ntext, LabelIntro ntext,
  fieldlist ntext, Priority int)
 INSERT INTO PE_Label VALUES (1, N'MyLabel', N'自定义', 10, 0, N'&lt;b&gt;{input(1)}&lt;/b&gt;', N'静态标签', N'a|||b|||', 1)
-INSERT INTO PE_Label VALUES (2, N'NewsList', N'数据', 0, 1, N'&lt;ul&gt;{$ShowPath}&lt;/ul&gt;', N'select top 5 * from PE_Article', NULL, 2)
+INSERT INTO PE_Label VALUES (2, N'NewsList', N'数据', 0, 1, N'&lt;ul&gt;{$ShowPath}&lt;/ul&gt;', N'select top 5 * from PE_Article where Hits < 10 and Status & 1 = 1', NULL, 2)
 
 CREATE TABLE PE_JsFile (ID int PRIMARY KEY, JsName nvarchar(50), JsReadme nvarchar(255), ContentType int, JsFileName nvarchar(100), Config ntext, JsType int, ChannelID int)
 INSERT INTO PE_JsFile VALUES (1, N'最新文章', N'首页''调用', 0, N'news.js', N'0|10|true', 0, 3)
