@@ -270,7 +270,7 @@ namespace UpgradeDatabase
                                 // Parameter typed ChannelID shifts the number by ClassMaxId, and
                                 // anything else passes through normalised and encoded. These
                                 // lookups only find Label elements directly under Config.
-                                XmlNode node = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[i] + "']/Filter[@Value='" + parameters[i] + "']");
+                                XmlNode node = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[i] + "']/Filter[@Value=" + XPathLiteral(parameters[i]) + "]");
                                 XmlNode channelNode = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[i] + "'][@Type='ChannelID']");
                                 if (node == null)
                                 {
@@ -349,7 +349,7 @@ namespace UpgradeDatabase
                             for (int j = 0; j < parameters.Length && j < labelConvertInfo.NewParameterNames.Length; j++)
                             {
 
-                                XmlNode node = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[j] + "']/Filter[@Value='" + parameters[j] + "']");
+                                XmlNode node = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[j] + "']/Filter[@Value=" + XPathLiteral(parameters[j]) + "]");
                                 XmlNode channelNode = xmlDoc.SelectSingleNode("Config/Label[@id='" + labelConvertInfo.Id + "']/ParameterFiltering/Parameter[@Name='" + labelConvertInfo.NewParameterNames[j] + "'][@Type='ChannelID']");
                                 if (node == null)
                                 {
@@ -455,7 +455,7 @@ namespace UpgradeDatabase
                                         //filterType表示的是新的参数类型,可以是ChannelID(栏目ID)，PageStyle（分页样式），NodeID（节点名称），UsePage（是否显示分页）
 
                                         //paraNode表示的是旧的参数类型节点
-                                        XmlNode nowNode = node.SelectSingleNode("Parameter[@Name='" + newNames[i] + "']/Filter[@Value='" + paraType + "']");
+                                        XmlNode nowNode = node.SelectSingleNode("Parameter[@Name='" + newNames[i] + "']/Filter[@Value=" + XPathLiteral(paraType) + "]");
                                         switch (filterType)
                                         {
                                             // An unmatched ChannelID argument is dropped;
@@ -486,13 +486,14 @@ namespace UpgradeDatabase
                                                 }
                                                 else
                                                 {
-                                                    // The comparison is case-sensitive, so only "True"
-                                                    // enables paging. The parameter itself is not
-                                                    // written. Instead every {$ShowPage} in the template
-                                                    // becomes a PE.Page label built from the Filter's
-                                                    // PagerLabelName, PageDataSourceId and UnitName, all
-                                                    // of which must be present.
-                                                    if (nowNode.Attributes["Value"].Value == "True")
+                                                    // The argument was normalised to lowercase, so
+                                                    // "true" in any case enables paging. The parameter
+                                                    // itself is not written. Instead every {$ShowPage}
+                                                    // in the template becomes a PE.Page label built
+                                                    // from the Filter's PagerLabelName,
+                                                    // PageDataSourceId and UnitName, all of which must
+                                                    // be present.
+                                                    if (nowNode.Attributes["Value"].Value == "true")
                                                     {
                                                         m_TemplateContent.Replace("{$ShowPage}", "{PE.Page id=\"" + nowNode.Attributes["PagerLabelName"].Value + "\" datasource=\"" + nowNode.Attributes["PageDataSourceId"].Value + "\" unitname=\"" + nowNode.Attributes["UnitName"].Value + "\" /}");
                                                     }
@@ -682,6 +683,23 @@ namespace UpgradeDatabase
                 return xmlNode.Attributes[attributeName].Value;
             }
             return "";
+        }
+
+        /// <summary>
+        /// Quotes a template argument as an XPath string literal; one holding both quote marks is
+        /// joined with concat().
+        /// </summary>
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+            {
+                return "'" + value + "'";
+            }
+            if (!value.Contains("\""))
+            {
+                return "\"" + value + "\"";
+            }
+            return "concat('" + value.Replace("'", "', \"'\", '") + "')";
         }
 
         /// <summary>

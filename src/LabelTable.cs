@@ -3,6 +3,7 @@ using System.Text;
 using System.Data;
 using System.Text.RegularExpressions;
 using System.IO;
+using System.Security;
 
 namespace UpgradeDatabase
 {
@@ -74,7 +75,7 @@ namespace UpgradeDatabase
             switch (type)
             {
                 case 0://自定义标签需要转换
-                    sbLabelConfigContent.Append("<LabelIntro>" + rdrSource.GetString("LabelIntro") + "</LabelIntro>\n");
+                    sbLabelConfigContent.Append("<LabelIntro>" + SecurityElement.Escape(rdrSource.GetString("LabelIntro")) + "</LabelIntro>\n");
                     sbLabelConfigContent.Append("<LabelDataType>static</LabelDataType>\n");
                     sbLabelConfigContent.Append("<OutType>txt</OutType>\n");
                     //转换模板
@@ -82,14 +83,14 @@ namespace UpgradeDatabase
                     break;
                 case 1:
                     sbLabelConfigContent.Append("<LabelIntro></LabelIntro>\n");
-                    sbLabelConfigContent.Append("<LabelSqlString>" + rdrSource.GetString("LabelIntro") + "</LabelSqlString>\n");
+                    sbLabelConfigContent.Append("<LabelSqlString>" + SecurityElement.Escape(rdrSource.GetString("LabelIntro")) + "</LabelSqlString>\n");
                     sbLabelConfigContent.Append("<LabelDataType>sql_sysquery</LabelDataType>\n");
                     sbLabelConfigContent.Append("<OutType>sin</OutType>\n");
                     sbLabelConfigContent.Append("<LabelTemplate><![CDATA[" + m_LabelConverter.Template + "]]></LabelTemplate>");
                     break;
                 case 3://标签一览表
                     sbLabelConfigContent.Append("<LabelIntro></LabelIntro>\n");
-                    sbLabelConfigContent.Append("<LabelSqlString>" + rdrSource.GetString("LabelIntro") + "</LabelSqlString>\n");
+                    sbLabelConfigContent.Append("<LabelSqlString>" + SecurityElement.Escape(rdrSource.GetString("LabelIntro")) + "</LabelSqlString>\n");
                     sbLabelConfigContent.Append("<LabelDataType>sql_sysquery</LabelDataType>\n");
                     sbLabelConfigContent.Append("<OutType>sin</OutType>\n");
                     sbLabelConfigContent.Append("<LabelTemplate><![CDATA[" + m_LabelConverter.Template + "]]></LabelTemplate>");

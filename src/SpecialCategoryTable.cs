@@ -39,10 +39,10 @@ namespace UpgradeDatabase
             // then is the maximum read, so the site-wide category takes the next free ID, e.g.
             // channels 1 and 4 give 5.
             ClearTable();
-            base.Upgrade();
+            bool upgraded = base.Upgrade();
             GetMaxCategoryId();
             InstertSiteSpecial();
-            return true;
+            return upgraded;
         }
 
         public void InstertSiteSpecial()

@@ -262,7 +262,7 @@ namespace UpgradeDatabase
                 sb.Replace(",", "", sb.Length - 1, 1);
                 sb.Append(") Values (");
                 sb.Append(surveyId + ",'" + EscapeSql(rdrTemp.GetString("UserName")) + "','" +
-                          EscapeSql(rdrTemp.GetString("IP")) + "','" + rdrTemp.GetDateTime("SubmitTime") + "'," + values.TrimEnd(new char[] { ',' }) + ")  ");
+                          EscapeSql(rdrTemp.GetString("IP")) + "'," + rdrTemp.GetInsertDateTime("SubmitTime") + "," + values.TrimEnd(new char[] { ',' }) + ")  ");
 
             }
             ConnSourceTemp.Close();

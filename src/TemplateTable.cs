@@ -258,12 +258,15 @@ namespace UpgradeDatabase
                             content = m_LabelConverter.Template;
 
                             // Split at the first "{$$$}": the part before goes to the page file,
-                            // everything after it to the _List file. words[1] is read, so the
-                            // marker must be present.
+                            // everything after it to the _List file. Without the marker only the
+                            // page file is written, as in InsertRecord.
                             String[] words = content.Split(new String[] { "{$$$}" }, 2, StringSplitOptions.None);
 
                             WriterFile((String)rows[0]["ProjectName"] + fileName, words[0]);
-                            WriterFile((String)rows[0]["ProjectName"] + fileName2, words[1]);
+                            if (words.Length > 1)
+                            {
+                                WriterFile((String)rows[0]["ProjectName"] + fileName2, words[1]);
+                            }
 
                             DataRow newRow = hasCreateTemplate.NewRow();
                             newRow["TemplateID"] = (Int32)rows[0]["TemplateID"];
