@@ -258,15 +258,12 @@ namespace UpgradeDatabase
                             content = m_LabelConverter.Template;
 
                             // Split at the first "{$$$}": the part before goes to the page file,
-                            // everything after it to the _List file. Without the marker only the
-                            // page file is written, as in InsertRecord.
+                            // everything after it to the _List file, which is left empty without
+                            // the marker, as in InsertRecord.
                             String[] words = content.Split(new String[] { "{$$$}" }, 2, StringSplitOptions.None);
 
                             WriterFile((String)rows[0]["ProjectName"] + fileName, words[0]);
-                            if (words.Length > 1)
-                            {
-                                WriterFile((String)rows[0]["ProjectName"] + fileName2, words[1]);
-                            }
+                            WriterFile((String)rows[0]["ProjectName"] + fileName2, words.Length > 1 ? words[1] : "");
 
                             DataRow newRow = hasCreateTemplate.NewRow();
                             newRow["TemplateID"] = (Int32)rows[0]["TemplateID"];
@@ -668,8 +665,8 @@ namespace UpgradeDatabase
                 thisWriter = new StreamWriter(thisStream, Encoding.GetEncoding("utf-8"));
                 thisWriter.AutoFlush = true;
                 // Column templates are split at the first "{$$$}" into page and list files;
-                // without the marker, reading words[1] throws, the catch swallows it, and only the
-                // page file is written.
+                // without the marker, reading words[1] throws, the catch swallows it, and the list
+                // file is left empty.
                 if (thisTemplateInfo.TemplateType == 2)
                 {
                     String[] words = content.Split(new String[] { "{$$$}" }, 2, StringSplitOptions.None);
