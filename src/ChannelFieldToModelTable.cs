@@ -916,7 +916,7 @@ VALUES
                     fieldInfo.DefaultValue = rdrCustomField.GetString("DefaultValue");
                     fieldInfo.EnableNull = rdrCustomField.GetBoolean("EnableNull");
                     ConvertFieldType(fieldInfo, rdrCustomField);     //获取字段的类型和设置
-                    fieldInfo.FieldLevel = 1;
+                    fieldInfo.FieldLevel = FieldLevel.System;
                     // Custom fields are ordered after the built-in fields. With 20 fields from the
                     // XML, the first custom field gets OrderId 21, the next 22, and so on.
                     fieldInfo.OrderId = oldFieldList.Count + 1;

@@ -128,7 +128,7 @@ namespace UpgradeDatabase
                         fieldInfo.DefaultValue = rdrField.GetString("DefaultValue");
                         fieldInfo.EnableNull = rdrField.GetBoolean("EnableNull");
                         ConvertFieldType(fieldInfo, rdrField);
-                        fieldInfo.FieldLevel = 1;
+                        fieldInfo.FieldLevel = DradeZo.Enumerations.FieldLevel.System;
                         fieldInfo.OrderId = oldFieldInfoList.Count + 1;
                         oldFieldInfoList.Add(fieldInfo);
                     }

@@ -146,7 +146,7 @@ namespace UpgradeDatabase
                         fieldInfo.DefaultValue = rdrField.GetString("DefaultValue");
                         fieldInfo.EnableNull = rdrField.GetBoolean("EnableNull");
                         ConvertFieldType(fieldInfo, rdrField);
-                        fieldInfo.FieldLevel = 1;
+                        fieldInfo.FieldLevel = FieldLevel.System;
                         fieldInfo.OrderId = fList.Count + 1;
                         fList.Add(fieldInfo);
                     }
@@ -210,10 +210,7 @@ namespace UpgradeDatabase
                 {
                     builder.Append("," + fieldInfo.Id);
                 }
-                // builder2 refers to the same instance as builder, so both names append to one
-                // string.
-                StringBuilder builder2 = builder;
-                builder2.Append(") VALUES (" + m_MaxGeneralId + ", "
+                builder.Append(") VALUES (" + m_MaxGeneralId + ", "
                                 + rdrSource.GetInsertString("SoftVersion") + ","
                                 + rdrSource.GetInsertString("Author") + ","
                                 + rdrSource.GetInsertString("CopyFrom") + ","
