@@ -77,23 +77,20 @@ namespace UpgradeDatabase
 		protected abstract void InitRelation();
 		private void InitInsertCommandText()
 		{
-			string text = string.Empty;
-			text = text + "INSERT INTO " + this.NewTableName + " (";
-			foreach (Relation current in this.Relation)
+			string sql = "INSERT INTO " + this.NewTableName + " (";
+			foreach (Relation relation in this.Relation)
 			{
-				Relation relation = current;
-				text = text + "[" + relation.NewField + "],";
+				sql = sql + "[" + relation.NewField + "],";
 			}
-			text = SimpleTable.RemoveCommaFromSql(text);
-			text += ") VALUES (";
-			foreach (Relation current2 in this.Relation)
+			sql = SimpleTable.RemoveCommaFromSql(sql);
+			sql += ") VALUES (";
+			foreach (Relation relation in this.Relation)
 			{
-				Relation relation2 = current2;
-				text = text + "@" + relation2.NewField + " ,";
+				sql = sql + "@" + relation.NewField + " ,";
 			}
-			text = SimpleTable.RemoveCommaFromSql(text);
-			text += ")";
-			this.m_InsertCommandText = text;
+			sql = SimpleTable.RemoveCommaFromSql(sql);
+			sql += ")";
+			this.m_InsertCommandText = sql;
 		}
 		/// <summary>
 		/// Order matters. The strategy must exist before any row is inserted, and the relations
@@ -135,14 +132,14 @@ namespace UpgradeDatabase
 		}
 		protected override void InsertRecord(DbCommand cmdTarget, NullableDataReader rdrSource)
 		{
-			string text = this.InsertCommandText;
-			foreach (Relation current in this.Relation)
+			string sql = this.InsertCommandText;
+			foreach (Relation relation in this.Relation)
 			{
 				// The trailing space stops a field such as Bank from replacing part of the
 				// placeholder for BankName.
-				text = text.Replace("@" + current.NewField + " ", this.FieldStrategy.GetSqlFromFieldValue(rdrSource, current));
+				sql = sql.Replace("@" + relation.NewField + " ", this.FieldStrategy.GetSqlFromFieldValue(rdrSource, relation));
 			}
-			cmdTarget.CommandText = text;
+			cmdTarget.CommandText = sql;
 			cmdTarget.ExecuteNonQuery();
 		}
 		/// <summary>
