@@ -329,9 +329,8 @@ namespace UpgradeDatabase
                         {
                             // Each required user gets one log row. IsSignin is 1 if that user is
                             // in the signed list. Signed users who were not required get no row.
-                            string sql8 = "INSERT INTO PE_SigninLog (GeneralID,UserName,IsSignin,SigninTime,IP) VALUES(" + m_MaxGeneralId + ",'" + str.Replace("'", "''") + "'," + (receivedList.Contains(str) ? "1" : "0")
+                            cmdTarget.CommandText = "INSERT INTO PE_SigninLog (GeneralID,UserName,IsSignin,SigninTime,IP) VALUES(" + m_MaxGeneralId + ",'" + str.Replace("'", "''") + "'," + (receivedList.Contains(str) ? "1" : "0")
                                         + ",'','')";
-                            cmdTarget.CommandText = sql8;
                             cmdTarget.ExecuteNonQuery();
                         }
                         #endregion

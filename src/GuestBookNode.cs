@@ -215,7 +215,7 @@ namespace UpgradeDatabase
             try
             {
                 ConnTarget.Open();
-                int NodeID = (int)m_GuestBookChannelId + m_MaxClassId;
+                int NodeID = m_GuestBookChannelId + m_MaxClassId;
                 StringBuilder arrChildID = new StringBuilder();
                 arrChildID.Append(NodeID);
                 foreach (int key in m_GuestKindIdToNodeId.Keys)

@@ -44,14 +44,14 @@ namespace UpgradeDatabase
 
         protected void InitClassMaxId()
         {
-            System.Data.Common.DbCommand cmdTarget = ConnSource.CreateCommand();
-            cmdTarget.CommandText = "SELECT max(ClassID) FROM PE_Class";
+            System.Data.Common.DbCommand cmdSource = ConnSource.CreateCommand();
+            cmdSource.CommandText = "SELECT max(ClassID) FROM PE_Class";
             try
             {
                 ConnSource.Open();
                 // Errors are swallowed and the slot stays unset. GuestBookNode's cast of
                 // "ClassMaxId" then fails.
-                AppDomain.CurrentDomain.SetData(ClassMaxId, CLng(cmdTarget.ExecuteScalar()));
+                AppDomain.CurrentDomain.SetData(ClassMaxId, CLng(cmdSource.ExecuteScalar()));
 
             }
             catch { }
