@@ -287,20 +287,6 @@ namespace UpgradeDatabase
 
 
         /// <summary>
-        /// Doubles single quotes so text fits inside the '...' literals built above; null becomes
-        /// empty.
-        /// </summary>
-        private static string EscapeSql(string value)
-        {
-            if (value == null)
-            {
-                return string.Empty;
-            }
-            return value.Replace("'", "''");
-        }
-
-
-        /// <summary>
         /// Turns a comma-separated AnswerID list into zero-based positions among the question's
         /// answers in AnswerID order, matching OptionId in PE_SurveyVote. Null or empty input gives
         /// an empty string.
