@@ -168,7 +168,7 @@ namespace UpgradeDatabase
                 }
             }
 
-            String newFileName, fileName, fileName2, content;
+            String newFileName, fileName, listFileName, content;
             cmdSource.CommandText = "SELECT * FROM PE_Channel WHERE DefaultSkinID>0";
             using (NullableDataReader rdrSource = new NullableDataReader(cmdSource.ExecuteReader()))
             {
@@ -244,7 +244,7 @@ namespace UpgradeDatabase
                         // Both names are built before the duplicate check so the node update below
                         // can use them even when the files were written for an earlier class.
                         fileName = "/栏目页模板/" + (String)rows[0]["TemplateName"] + "_Skin_" + skinId + ".html";
-                        fileName2 = "/栏目页模板/" + (String)rows[0]["TemplateName"] + "_Skin_" + skinId + "_List.html";
+                        listFileName = "/栏目页模板/" + (String)rows[0]["TemplateName"] + "_Skin_" + skinId + "_List.html";
 
                         if (hasCreateTemplate.Select("TemplateID=" + (Int32)rows[0]["TemplateID"] + " AND SkinID=" + skinId).Length <= 0)
                         {
@@ -263,7 +263,7 @@ namespace UpgradeDatabase
                             String[] words = content.Split(new String[] { "{$$$}" }, 2, StringSplitOptions.None);
 
                             WriterFile((String)rows[0]["ProjectName"] + fileName, words[0]);
-                            WriterFile((String)rows[0]["ProjectName"] + fileName2, words.Length > 1 ? words[1] : "");
+                            WriterFile((String)rows[0]["ProjectName"] + listFileName, words.Length > 1 ? words[1] : "");
 
                             DataRow newRow = hasCreateTemplate.NewRow();
                             newRow["TemplateID"] = (Int32)rows[0]["TemplateID"];
@@ -276,7 +276,7 @@ namespace UpgradeDatabase
                         // including those whose files were already written.
                         Int32 classID = rdrSource.GetInt32("ClassID");
                         cmdTarget.CommandText = "Update PE_Nodes SET DefaultTemplateFile='" + EscapeSqlString(fileName)
-                                                                + "',ContainChildTemplateFile='" + EscapeSqlString(fileName2) + "' WHERE NodeID=" + classID.ToString();
+                                                                + "',ContainChildTemplateFile='" + EscapeSqlString(listFileName) + "' WHERE NodeID=" + classID.ToString();
                         cmdTarget.ExecuteNonQuery();
                     }
                 }
@@ -561,7 +561,7 @@ namespace UpgradeDatabase
             m_LabelConverter.ChannelId = thisTemplateInfo.ChannelId;
             content = m_LabelConverter.Convert();
 
-            String prixPath = "", fileName, fileName2;
+            String prixPath = "", fileName, listFileName;
 
             // Site-wide templates (ChannelId 0) and channel templates map the same type number to
             // different folders, e.g. type 3 is the search page site-wide but the content page in
@@ -635,11 +635,11 @@ namespace UpgradeDatabase
             // E.g. type 2 named "News" in a channel gives TemplateFile
             // "/栏目页模板/News.html|/栏目页模板/News_List.html".
             fileName = "/" + prixPath + rdrSource.GetString("TemplateName") + ".html";
-            fileName2 = "";
+            listFileName = "";
             if (thisTemplateInfo.TemplateType == 2)
             {
-                fileName2 = "/" + prixPath + rdrSource.GetString("TemplateName") + "_List.html";
-                thisTemplateInfo.TemplateFile = fileName + "|" + fileName2;
+                listFileName = "/" + prixPath + rdrSource.GetString("TemplateName") + "_List.html";
+                thisTemplateInfo.TemplateFile = fileName + "|" + listFileName;
             }
             else
             {
@@ -673,8 +673,8 @@ namespace UpgradeDatabase
                     thisWriter.Write(words[0]);
                     thisWriter.Close();
 
-                    String pathName2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, rootPath + fileName2);
-                    thisStream = new FileStream(pathName2, FileMode.Create, FileAccess.Write);
+                    String listPathName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, rootPath + listFileName);
+                    thisStream = new FileStream(listPathName, FileMode.Create, FileAccess.Write);
 
                     thisWriter = new StreamWriter(thisStream, Encoding.GetEncoding("utf-8"));
                     thisWriter.AutoFlush = true;
@@ -693,7 +693,7 @@ namespace UpgradeDatabase
             }
 
             // Runs whether or not the files were written.
-            UpdateTheTemplateFilePath(cmdTarget, thisTemplateInfo, fileName, fileName2);
+            UpdateTheTemplateFilePath(cmdTarget, thisTemplateInfo, fileName, listFileName);
         }
 
 
@@ -703,8 +703,8 @@ namespace UpgradeDatabase
         /// <param name="cmdTarget">目标数据库命令对象</param>
         /// <param name="templateInfo">模板信息</param>
         /// <param name="fileName">模板文件名</param>
-        /// <param name="fileName2">列表模板文件名</param>
-        private void UpdateTheTemplateFilePath(DbCommand cmdTarget, TemplateInfo templateInfo, String fileName, String fileName2)
+        /// <param name="listFileName">列表模板文件名</param>
+        private void UpdateTheTemplateFilePath(DbCommand cmdTarget, TemplateInfo templateInfo, String fileName, String listFileName)
         {
             // Only templates in the default project, compared case-insensitively, update node and
             // model paths; others only produce files.
@@ -730,16 +730,16 @@ namespace UpgradeDatabase
                     case 2:
                         if (templateInfo.IsDefault)
                         {
-                            Int32 id2 = m_ClassMaxId + templateInfo.ChannelId;
+                            Int32 channelNodeId = m_ClassMaxId + templateInfo.ChannelId;
                             // arrChildID is a comma-separated list of node IDs, placed directly in
                             // the IN list; if it is null or empty, nothing is updated.
-                            cmdTarget.CommandText = "SELECT arrChildID FROM PE_Nodes WHERE NodeId=" + id2.ToString();
+                            cmdTarget.CommandText = "SELECT arrChildID FROM PE_Nodes WHERE NodeId=" + channelNodeId.ToString();
                             String arrChildId = (String)cmdTarget.ExecuteScalar();
 
                             if (!String.IsNullOrEmpty(arrChildId))
                             {
                                 cmdTarget.CommandText = "Update PE_Nodes SET DefaultTemplateFile='" + EscapeSqlString(fileName)
-                                                                + "',ContainChildTemplateFile='" + EscapeSqlString(fileName2) + "' WHERE NodeID IN(" + arrChildId + ")";
+                                                                + "',ContainChildTemplateFile='" + EscapeSqlString(listFileName) + "' WHERE NodeID IN(" + arrChildId + ")";
                                 cmdTarget.ExecuteNonQuery();
                             }
                         }
@@ -760,8 +760,8 @@ namespace UpgradeDatabase
                                 channelModelRelation = m_ChannelModelRelationList[index];
                             }
 
-                            Int32 id2 = m_ClassMaxId + templateInfo.ChannelId;
-                            cmdTarget.CommandText = "SELECT arrChildID FROM PE_Nodes WHERE NodeId=" + id2.ToString();
+                            Int32 channelNodeId = m_ClassMaxId + templateInfo.ChannelId;
+                            cmdTarget.CommandText = "SELECT arrChildID FROM PE_Nodes WHERE NodeId=" + channelNodeId.ToString();
                             String arrChildId = (String)cmdTarget.ExecuteScalar();
 
                             // The model's default content template is set first, then the per-node
