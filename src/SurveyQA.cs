@@ -101,7 +101,7 @@ namespace UpgradeDatabase
         /// </summary>
         private DataTable GetQuestionTable(int surveyId)
         { 
-            DataTable dj = new DataTable();
+            DataTable questionDt = new DataTable();
 
             this.ConnSourceTemp.Open();
             DbCommand cmd = this.ConnSourceTemp.CreateCommand();
@@ -109,17 +109,17 @@ namespace UpgradeDatabase
 
             NullableDataReader rdr = new NullableDataReader(cmd.ExecuteReader());
 
-            dj.Columns.Add("QuestionID", typeof(int));
-            dj.Columns.Add("QuestionContent", typeof(string));
-            dj.Columns.Add("QuestionType", typeof(byte));
-            dj.Columns.Add("InputType", typeof(byte));
-            dj.Columns.Add("NotEmpty", typeof(int));
-            dj.Columns.Add("DataRight", typeof(int));
-            dj.Columns.Add("ContentLength", typeof(int));
+            questionDt.Columns.Add("QuestionID", typeof(int));
+            questionDt.Columns.Add("QuestionContent", typeof(string));
+            questionDt.Columns.Add("QuestionType", typeof(byte));
+            questionDt.Columns.Add("InputType", typeof(byte));
+            questionDt.Columns.Add("NotEmpty", typeof(int));
+            questionDt.Columns.Add("DataRight", typeof(int));
+            questionDt.Columns.Add("ContentLength", typeof(int));
             
             while (rdr.Read())
             {
-                DataRow dr = dj.NewRow();
+                DataRow dr = questionDt.NewRow();
                 dr["QuestionID"] = rdr.GetInt32("QuestionID");
                 dr["QuestionContent"] = rdr.GetString("QuestionContent");
                 dr["QuestionType"] = rdr.GetByte("QuestionType");
@@ -128,13 +128,13 @@ namespace UpgradeDatabase
                 dr["DataRight"] = rdr.GetInt32("DataRight");
                 dr["ContentLength"] = rdr.GetInt32("ContentLength");
 
-                dj.Rows.Add(dr);
+                questionDt.Rows.Add(dr);
             
             }
 
             this.ConnSourceTemp.Close();
 
-            return dj;
+            return questionDt;
  
         
         }
