@@ -96,12 +96,12 @@ namespace UpgradeDatabase
 
             string channelDir = "";
             string uploadDir = "";
-            bool b = false;
+            bool getChannel = false;
             using (NullableDataReader rdrChannel = new NullableDataReader(cmd.ExecuteReader()))
             {
                 if (rdrChannel.Read())
                 {
-                    b = true;
+                    getChannel = true;
                     channelDir = rdrChannel.GetString("ChannelDir");
                     uploadDir = rdrChannel.GetString("UploadDir");
                 }
@@ -109,7 +109,7 @@ namespace UpgradeDatabase
 
             // Photos whose channel row is gone are skipped entirely, and no GeneralId is used up
             // for them.
-            if (b == true)
+            if (getChannel)
             {
                 List<DradeZo.Model.CommonModel.FieldInfo> oldFieldInfoList = new List<DradeZo.Model.CommonModel.FieldInfo>();
                 cmd.CommandText = "SELECT * FROM PE_Field WHERE ChannelID=" + rdrSource.GetInt32("ChannelID") + " ORDER BY FieldID ASC";
@@ -257,8 +257,8 @@ namespace UpgradeDatabase
                     {
                         string safeKey = key.Replace("'", "''");
                         cmdTarget.CommandText = "SELECT COUNT(*) FROM PE_Keywords WHERE KeywordText='" + safeKey + "'";
-                        int num = (int)cmdTarget.ExecuteScalar();
-                        if (num > 0)
+                        int count = (int)cmdTarget.ExecuteScalar();
+                        if (count > 0)
                         {
                             cmdTarget.CommandText = "SELECT arrGeneralID FROM PE_Keywords WHERE KeywordText='" + safeKey + "'";
                             string arrGeneralId = "";
@@ -312,9 +312,9 @@ namespace UpgradeDatabase
         /// </summary>
         protected string ConvertStars(NullableDataReader rdrSource)
         {
-            int num = rdrSource.GetInt32("Stars");
+            int stars = rdrSource.GetInt32("Stars");
             string starsStr = "'";
-            for (int i = 1; i <= num; i++)
+            for (int i = 1; i <= stars; i++)
             {
                 starsStr += "★";
             }
