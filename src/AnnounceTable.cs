@@ -37,12 +37,12 @@ namespace UpgradeDatabase
         public override bool Upgrade()
         {
             LogMessage.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " /***升级公告内容....\r\n");
-            DbCommand sourceCmd = ConnTarget.CreateCommand();
-            sourceCmd.CommandText = "SELECT max(GeneralId) FROM PE_CommonModel";
+            DbCommand cmdTarget = ConnTarget.CreateCommand();
+            cmdTarget.CommandText = "SELECT max(GeneralId) FROM PE_CommonModel";
             try 
             {
                 ConnTarget.Open();
-                m_MaxGeneralId = CLng(sourceCmd.ExecuteScalar());                
+                m_MaxGeneralId = CLng(cmdTarget.ExecuteScalar());                
             }
             catch 
             {
@@ -88,12 +88,12 @@ namespace UpgradeDatabase
         private int m_ClassMaxId = -1;
         private void GetClassMaxId()
         {
-            DbCommand target = ConnSource.CreateCommand();
-            target.CommandText = "SELECT max(ClassID) FROM PE_Class";
+            DbCommand cmdSource = ConnSource.CreateCommand();
+            cmdSource.CommandText = "SELECT max(ClassID) FROM PE_Class";
             try
             {
                 ConnSource.Open();
-                m_ClassMaxId = CLng(target.ExecuteScalar());
+                m_ClassMaxId = CLng(cmdSource.ExecuteScalar());
             }
             catch
             {

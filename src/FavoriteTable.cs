@@ -64,10 +64,10 @@ namespace UpgradeDatabase
         // be upgraded; ChannelID gives the ModelId through the channel-model relation list.
         List<ChannelModelRelation> relations = (List<ChannelModelRelation>)AppDomain.CurrentDomain.GetData("ChannelModelRelationList_Key");
         int index = relations.BinarySearch(new ChannelModelRelation(rdrSource.GetInt32("ChannelID")), new ChannelIDComparer());
-        DbCommand cmdSource = ConnTarget.CreateCommand();
-        cmdSource.CommandText = "SELECT GeneralId FROM PE_CommonModel WHERE ItemId=" + rdrSource.GetInt32("InfoID") + " AND ModelId=" + (index < 0 ? 0 : relations[index].ModelId);
+        DbCommand cmdTarget = ConnTarget.CreateCommand();
+        cmdTarget.CommandText = "SELECT GeneralId FROM PE_CommonModel WHERE ItemId=" + rdrSource.GetInt32("InfoID") + " AND ModelId=" + (index < 0 ? 0 : relations[index].ModelId);
         // The looked-up GeneralId is converted with CLng to fill InfoID.
-        Id = CLng(cmdSource.ExecuteScalar());
+        Id = CLng(cmdTarget.ExecuteScalar());
         return Id.ToString();
         }
 

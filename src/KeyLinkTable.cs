@@ -79,8 +79,8 @@ namespace UpgradeDatabase
         {
             // The three converters below all branch on this same LinkType byte, so a change to its
             // meaning must be made in all three together.
-            int m_LinkType = rdrSource.GetByte("LinkType");
-            if (m_LinkType == 0)
+            int linkType = rdrSource.GetByte("LinkType");
+            if (linkType == 0)
                 return "1";
             else
                 return "0";
@@ -93,8 +93,8 @@ namespace UpgradeDatabase
         /// <returns></returns>
         public string ConvertReplaceTypeField(NullableDataReader rdrSource)
         {
-            int m_LinkType = rdrSource.GetByte("LinkType");
-            if (m_LinkType == 0)
+            int linkType = rdrSource.GetByte("LinkType");
+            if (linkType == 0)
                 return "0" ;
             else
                 return  rdrSource.GetInt16("ReplaceType").ToString();
@@ -107,8 +107,8 @@ namespace UpgradeDatabase
         /// <returns></returns>
         public string ConvertReplaceTimesField(NullableDataReader rdrSource)
         {
-            int m_LinkType = rdrSource.GetByte("LinkType");
-            if (m_LinkType == 0)
+            int linkType = rdrSource.GetByte("LinkType");
+            if (linkType == 0)
                 return rdrSource.GetInt16("ReplaceType").ToString();
             else
                 return "0";
