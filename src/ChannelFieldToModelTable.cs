@@ -1071,9 +1071,9 @@ VALUES
                 return "0";
             }
         }
-    }
 
-      #endregion
+        #endregion
+    }
 
     public class ChannelIDComparer : System.Collections.Generic.IComparer<ChannelModelRelation>
     {
